@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+using lib.utils;
+using lib.locale;
+
+public class ListItemRandomKoiNormalClass : ListItemRandomKoiBaseClass {}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DecorationHidingPlantClass : DecorationThreeLayerPlantClass
+{
+    public DecorationHidingPlantClass()
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using lib.utils;
+using lib.locale;
+
+public class ListItemCollectionBaseClass : MonoBehaviour {
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ListItemDataEggClass : ListItemDataBaseClass {
+	public EggDataClass Egg;
+	public int EggCount;
+}

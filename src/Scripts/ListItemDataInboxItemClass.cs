@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ListItemDataInboxItemClass : ListItemDataBaseClass {
+	public InboxItemClass InboxItem;
+	
+	public ListItemDataInboxItemClass(InboxItemClass inInboxItem) {
+		InboxItem = inInboxItem;
+	}
+}

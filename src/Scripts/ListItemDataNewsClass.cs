@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ListItemDataNewsClass : ListItemDataBaseClass {
+	public string UrlData;
+
+    public ListItemDataNewsClass(string inUrlData) {
+		UrlData = inUrlData;
+    }
+}
