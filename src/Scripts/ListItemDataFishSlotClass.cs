@@ -4,7 +4,7 @@ public class ListItemDataFishSlotClass : ListItemDataBaseClass {
 	public GeneticsClass Genetics;
 	public bool Unlocked;
 
-    public ListItemDataFishSlotClass(GeneticsClass inGenetics, bool inUnlocked) {
+    public ListItemDataFishSlotClass(GeneticsClass inGenetics, bool inUnlocked = true) {
 		Genetics = inGenetics;
 		Unlocked = inUnlocked;
     }

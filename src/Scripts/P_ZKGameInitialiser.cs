@@ -9,6 +9,7 @@ using AssetBundles;
 
 public class ZKGameInitialiser : MonoBehaviour
 {
+	public const int LIVE = ServerInterfaceClass.eVersionLive;
 	public static LoadingScreenEventHandler ScreenLoadingEvent ;
 
 	public static event System.EventHandler OnMainSceneLoadedWithClientAndServerABs ;
@@ -65,7 +66,7 @@ public class ZKGameInitialiser : MonoBehaviour
 	public static void InitialiseGame()
 	{
 		OfflineLoc.Initialise() ;
-		DeviceDetailsClass.Make ( width: INTERNAL_WIDTH, height: INTERNAL_HEIGHT ) ;
+		DeviceDetailsClass.Make ( inDefaultInternalWidth: INTERNAL_WIDTH, inDefaultInternalHeight: INTERNAL_HEIGHT ) ;
 		Common.OutputAppendText("cSTEP 1") ;
 		GameClass.CurrentCStep = 1 ;
 

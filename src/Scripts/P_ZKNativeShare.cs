@@ -134,8 +134,8 @@ public class ZKNativeShare : MonoBehaviour
 			inGenetics.SkinPatternIndex,
 			inGenetics.ColourBaseIndex,
 			inGenetics.ColourSpotIndex,
-			inGenetics.GetBoostSeconds ( GeneticsClass.InheritedBoodAttribute.SPEED ) != default(uint),
-			inGenetics.GetBoostSeconds ( GeneticsClass.InheritedBoodAttribute.AGILITY ) != default(uint),
+			inGenetics.GetBoostSeconds ( GeneticsClass.eSpeed ) != default(uint),
+			inGenetics.GetBoostSeconds ( GeneticsClass.eAgility ) != default(uint),
 			true,
 			0 // Not required
 		) ;

@@ -8,6 +8,7 @@ using UnityEngine;
 public class URLLoader : MonoBehaviour
 {
 	public delegate void CallbackDelegate(URLLoader loader);
+	public enum PostVarType { FormString }
 
     public event EventHandler OpenEvent;
     public event EventHandler LoadFailedEvent;
@@ -62,6 +63,11 @@ public class URLLoader : MonoBehaviour
 		StartCoroutine(WaitForRequest());
 	}
 	
+	public void Load(string inURL, PostVarType inPostVarType, float inRetryInterval, float inSecondsTimeout, WWWForm inForm, bool inMakeUrlUnique)
+	{
+		Load(inURL, 3, inRetryInterval, inSecondsTimeout, inForm, inMakeUrlUnique);
+	}
+
 	private void Initialise(
 		string inURL, 
 		int inMaxFailedAttempts, 

@@ -22,10 +22,12 @@ public class ServerInterfaceClass
 	public const int eVersionDev = 4;
 	public const int eVersionDev2 = 5;
 	public const int eVersionLocalHost = 6;
+	public const uint TEST_CLIENT = DeviceDetailsClass.ON_LOCAL_DEBUG;
 
 	public enum Communications : int
 	{
 		Invalid,
+		Dead = Invalid,
 		Off,
 		On,
 		Refreshing,
@@ -35,7 +37,7 @@ public class ServerInterfaceClass
 	{
 		get { return _serverVersion; }
 	}
-	private static string _rootUrl = null;
+	private static string _rootUrl = Environment.GetEnvironmentVariable("ZENKOI_ROOT_URL");
 	private const bool LOSSY_NETWORK = false;
 
 	#endregion
@@ -464,7 +466,7 @@ public class ServerInterfaceClass
 		{
 			if (inCorePhpName == null)
 			{
-				GameClass.HandleError("CommonServerRequest:  inCorePhpName == null!", bAllowRetry:false);
+				GameClass.HandleError("CommonServerRequest:  inCorePhpName == null!", inSilent: false);
 				return;
 			}
 
@@ -563,7 +565,7 @@ public class ServerInterfaceClass
 			}
 			_previousMessageReceived = tempPreviousMessageRecieved;
 			GameClass.HandleError("ServerInterfaceClass.Common_CompleteHandler_call Error: result= is missing! " + 
-				UnityEngine.WWW.UnEscapeURL(loaderText), bAllowRetry: false);
+				UnityEngine.WWW.UnEscapeURL(loaderText), inSilent: false);
 			return;
 		}
 
@@ -611,7 +613,7 @@ public class ServerInterfaceClass
 			GameClass.HandleError("ServerInterfaceClass::Common_CompleteHandler_call() " +
 				"ResponseSequence(" + data.seq +
 				") != _outgoingMessageQueue.SequenceId(" + _outgoingMessageQueue.SequenceId.ToString() + ")" + 
-				data.ToString(), bAllowRetry: false);
+				data.ToString(), inSilent: false);
 			return;
 		}
 
@@ -631,7 +633,7 @@ public class ServerInterfaceClass
 			_previousMessageReceived = tempPreviousMessageRecieved;
 
 			GameClass.HandleError("ServerInterfaceClass.Common_CompleteHandler_call Error: result is NOT ok " + 
-				UnityEngine.WWW.UnEscapeURL(data.ToString()), bAllowRetry: false);
+				UnityEngine.WWW.UnEscapeURL(data.ToString()), inSilent: false);
 			return;
 		}
 
@@ -795,7 +797,7 @@ public class ServerInterfaceClass
 		if (inPlayerUid == null || inPlayerPlatformUid == null)
 		{
 			GameClass.HandleError("ServerInterfaceClass.SetPlayerInfo received invalid data: inPlayerUid - " +
-				inPlayerUid + " inPlayerPlatformUid - " + inPlayerPlatformUid, bAllowRetry: false);
+				inPlayerUid + " inPlayerPlatformUid - " + inPlayerPlatformUid, inSilent: false);
 		}
 		_playerPlatformUid = inPlayerPlatformUid;
 		_playerPlatform = inPlayerPlatform;
@@ -1032,7 +1034,7 @@ public class ServerInterfaceClass
 		}
 		if (queuedServerMessage.ScriptVars == null)
 		{
-			GameClass.HandleError("SendFirstQueuedMessage:  queuedServerMessage.ScriptVars == null!", bAllowRetry:false);
+			GameClass.HandleError("SendFirstQueuedMessage:  queuedServerMessage.ScriptVars == null!", inSilent: false);
 			return false;
 		}
 		
@@ -1049,14 +1051,14 @@ public class ServerInterfaceClass
 		queuedServerMessage.ScriptVars.seq = _outgoingMessageQueue.SequenceId;
 		if (queuedServerMessage.CorePhpName == null)
 		{
-			GameClass.HandleError("SendFirstQueuedMessage:  CorePhpName == null!", bAllowRetry:false);
+			GameClass.HandleError("SendFirstQueuedMessage:  CorePhpName == null!", inSilent: false);
 			return false;
 		}
 		if (queuedServerMessage.ScriptVars.checkSeq != queuedServerMessage.ScriptVars.seq)
 		{
 			GameClass.HandleError("SendFirstQueuedMessage:  Wrong sequenceId: " +
 				queuedServerMessage.ScriptVars.seq + ", should be: " +
-				queuedServerMessage.ScriptVars.checkSeq, bAllowRetry:false);
+				queuedServerMessage.ScriptVars.checkSeq, inSilent: false);
 			return false;
 		}
 		_activeQueuedServerMessage = queuedServerMessage;

@@ -42,7 +42,7 @@ public class BabyFishClass : FishControlClass
 	private float _showCollectionEventCountdown;
 	private const float SHOW_COLLECTION_EVENT_TIME = 3f;
 
-	public override void RemoteFrameUpdate(float inElapsedSeconds, int inCurrentUpdateTick, Vec2 inControlTarget, bool inForceFlowMode, float inTargetSpeed = -1.0f)
+	public override void RemoteFrameUpdate(float inElapsedSeconds, int inCurrentUpdateTick, Vec2 inControlTarget, bool inForceFlowMode = false, float inTargetSpeed = -1.0f)
 	{
 		if (_showCollectionEvent != 0)
 		{

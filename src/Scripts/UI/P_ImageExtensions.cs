@@ -18,4 +18,11 @@ public static class ImageExtensions
 			_image.gameObject.SetActive ( value > 0 ) ;
 		}
 	}
+
+	public static void SetAlpha ( this SpriteRenderer inRenderer, float inAlpha )
+	{
+		Color temp = inRenderer.color ;
+		temp.a = Mathf.Clamp01 ( inAlpha ) ;
+		inRenderer.color = temp ;
+	}
 } // ImageExtensions

@@ -166,7 +166,7 @@ public class PopupNewEggClass : PopupBaseClass
 	void TidyUpAndGoToPond(){
 		GameDataClass gameData = GameClass.Obj.GameData;
 		PondClass.Obj.Egg.Initialise(gameData.NewEgg, EggClass.EggMode.HATCH_TO_FISH);
-		PondClass.Obj.Egg.LaunchNewEgg(PondClass.Obj);
+		PondClass.Obj.Egg.LaunchNewEgg(PondClass.Obj, null, null);
 		gameData.NewEgg = null;
 		StartHide(BACKGROUND_FADE_OUT_TIME);
 	}

@@ -86,8 +86,8 @@ public class FishControlClass : MovingObject
 
 
 		_animation.Initialise(_genetics.SkinPatternIndex, _genetics.ColourBaseIndex, _genetics.ColourSpotIndex,
-							  _genetics.GetBoostSeconds(GeneticsClass.eAttribute.SPEED) != 0,
-							  _genetics.GetBoostSeconds(GeneticsClass.eAttribute.AGILITY) != 0,
+							  _genetics.GetBoostSeconds(GeneticsClass.eSpeed) != 0,
+							  _genetics.GetBoostSeconds(GeneticsClass.eAgility) != 0,
 							  false,
 							  _steerAngle);
 		_animation.UpdateAnimation(0.01f, PondClass.Obj.GetCurrentTime(), 0, _steerAngle, false);

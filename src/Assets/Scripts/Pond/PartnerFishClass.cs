@@ -120,8 +120,8 @@ public class PartnerFishClass : FishControlClass {
     public override void RemoteFrameUpdate(
                             float inElapsedSeconds,
                             int inCurrentUpdateTick,
-                            lib.utils.Vec2 inControlTarget,
-                            bool inForceFlowMode,
+                            lib.utils.Vec2 inControlTarget = null,
+                            bool inForceFlowMode = false,
                             float inTargetSpeed = -1
                             ) {
         if (_spurned) {

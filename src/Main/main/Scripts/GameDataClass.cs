@@ -16,6 +16,13 @@ public class GameDataClass
     public const int COLLECTION_PATTERN_RARE_COMPLETE = 4;
     public const int COLLECTION_FIRST_HATCH_INTO_COLLECTION = 5;
     
+    public const int SOUND_BIT = Settings.FLAG_SOUND;
+    public const int MUSIC_BIT = Settings.FLAG_MUSIC;
+    public const int NEW_SUPPORT_MESSAGES = Settings.FLAG_SUPPORT_NEW;
+    public const int APP_RATED = Settings.FLAG_APP_RATED;
+    public const int STARTER_PACK_BOUGHT = Settings.FLAG_STARTER_PACK_BOUGHT;
+    public const int PAYING_BIT = Settings.FLAG_PAYING_PLAYER;
+    
     private const Int32 STARTING_SLOT_COUNT = 2;
     
     public event FriendDataEvent EVENT_FRIEND_DATA_UPDATED;

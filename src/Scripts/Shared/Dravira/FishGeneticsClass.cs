@@ -44,6 +44,8 @@ public class GeneticsClass
 	public const int eAgility = 0;
 	public const int eSpeed = 1;
 	public const int eIntelligence = 2;
+	public const int ADULT_LEVEL = (int)Settings.MIN_ADULT_LEVEL;
+	public const int FID_FIRST_FISH = 1;
 	
 	private int _xp = 0;
 	private int _cachedLevel = 1;

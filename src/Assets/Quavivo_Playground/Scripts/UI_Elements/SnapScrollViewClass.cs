@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using lib.utils.Common;
+using static lib.utils.Common;
 
 namespace Zenfish.MiniGame
 {

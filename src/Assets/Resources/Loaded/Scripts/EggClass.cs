@@ -22,6 +22,9 @@ public class EggClass : EasyMonoBehaviour
 	const int EGG_CENTER_STATUS_NORMAL	= 1;
 	const int EGG_CENTER_STATUS_GLOW	= 2;
 	const int EGG_CENTER_STATUS_HATCH	= 3;
+	public const int NormalEggCollectionEvent = GameDataClass.COLLECTION_NONE;
+	public const int CollectionCompleteEvent = GameDataClass.COLLECTION_PATTERN_COMMON_COMPLETE;
+	public const int CollectionCompleteRareEvent = GameDataClass.COLLECTION_PATTERN_RARE_COMPLETE;
 
 	private GeneticsClass _pendingHatchlingsGenetics;
 	private EggDataClass _eggData;

@@ -889,7 +889,7 @@ public class PondClass : MonoBehaviour
 					_fishPartner = fish2.AddComponent<PartnerFishClass>();
 					_fishPartner.Initialise(partnerFishGenetics, 0, inTriggerFid);
 					retVal = true;
-					_fishPartner.ChangeState(PartnerFishClass.State.WOOING_HEART_APPEARS, _fish1);
+					_fishPartner.ChangeState(PartnerFishClass.eAPPROACH, _fish1);
 				}
 			}
 		}
@@ -939,7 +939,7 @@ public class PondClass : MonoBehaviour
 		float distanceX;
 		float distanceY;
 
-		if (_fishPartner != null && _fishPartner.State != PartnerFishClass.State.WOOING_HEART_APPEARS &&
+		if (_fishPartner != null && _fishPartner.State != PartnerFishClass.eAPPROACH &&
 		    _matingWheel == null)
 		{
 			distanceX = Mathf.Abs(position.x - _fishPartner.Position.x);
@@ -1726,9 +1726,9 @@ public class PondClass : MonoBehaviour
 				//		* or the partner is swimming behind your active fish.
 				if (_fishPartner != null)
 				{
-					if (_fishPartner.State == PartnerFishClass.State.WOOING_HEART_APPEARS && _temp.Copy(_fish1.Position).Subtract(_fishPartner.Position).length < 50)
+					if (_fishPartner.State == PartnerFishClass.eAPPROACH && _temp.Copy(_fish1.Position).Subtract(_fishPartner.Position).length < 50)
 					{
-						_fishPartner.ChangeState(PartnerFishClass.State.RAISING_HEART_WITH_LOVE, null);
+						_fishPartner.ChangeState(PartnerFishClass.eFLEE, null);
 					}
 					_fishPartner.RemoteFrameUpdate(elapsedSeconds, ticks, null, false, (_fish1.Speed + _fish1.Genetics.SpeedStat) / 2f*0.93f);
 				}
@@ -2288,7 +2288,7 @@ public class PondClass : MonoBehaviour
 	}
 
 	private void GetAscensionShareBarDataLoader() {
-		GameController.Obj.Analytics.LogEvent ("Game", "DragonShare", "AscensionShare");
+		GameController.Obj.Analytics.LogEvent ("Game", "DragonShare", "AscensionShare", 1);
 		GeneticsClass replay = Fish.Genetics;
 		ZKNativeShare.Obj.ShareDragon(replay.SkinPatternIndex, replay.ColourBaseIndex, replay.ColourSpotIndex, true);
 	}

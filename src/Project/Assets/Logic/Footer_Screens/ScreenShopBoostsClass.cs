@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using SimpleJSON;
-using lib.utils.Common;
+using static lib.utils.Common;
 using lib.locale;
 
 public class ScreenShopBoostsClass : ScreenShopCategoryBaseClass

@@ -192,7 +192,7 @@ public class ScreenFishDetailsClass : ScreenPanelBaseClass
 
 	private void RefreshFishImage()
 	{
-		_fish.Initialise(_context.SkinPatternIndex, _context.ColourBaseIndex, _context.ColourSpotIndex);
+		_fish.Initialise(_context.SkinPatternIndex, _context.ColourBaseIndex, _context.ColourSpotIndex, _context.GetBoostSeconds(0) != 0u, _context.GetBoostSeconds(1) != 0u, true);
 		_fish.ScaleByLevel(_context.Level, 0.8f);
 	}
 

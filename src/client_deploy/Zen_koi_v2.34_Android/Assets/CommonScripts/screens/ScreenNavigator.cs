@@ -328,7 +328,7 @@ public class ScreenNavigator : MonoBehaviour
 		}
 	}
 
-	public void ShowNoInternetReachabilityAlert(UnityEngine.Events.UnityAction inCallback)
+	public void ShowNoInternetReachabilityAlert(UnityEngine.Events.UnityAction inCallback = null)
 	{
 		string messageText = Loc.T("Cannot connect to game server. Please check your internet connection and retry.", "IDS_GAMESTART_CONNECT_SERVER");
 		AlertManager.ShowAlertOk(messageText, Loc.T("Connection failed", "IDS_CONNECTION_FAILED"), AlertClass.Type.ALERT_INFO, inCallback);

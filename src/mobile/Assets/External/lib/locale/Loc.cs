@@ -269,13 +269,7 @@ public static class Loc
     }
 
     // T = translated
-    public static string T(string inEnglish, string inStringIdOverride, string inArg)
-    {
-        return T (inEnglish, inStringIdOverride, new string[] { inArg });
-    }
-
-    // T = translated
-    public static string T(string inEnglish, string inStringIdOverride = null, string[] inArgs = null)
+    public static string T(string inEnglish, string inStringIdOverride = null, params string[] inArgs)
     {
         bool useEnglish = _language == "en";
 

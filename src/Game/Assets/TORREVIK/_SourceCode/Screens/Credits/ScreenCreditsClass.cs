@@ -1,5 +1,5 @@
 using lib.locale;
-using lib.utils.Common;
+using static lib.utils.Common;
 using lib.ui;
 using UnityEngine;
 using UnityEngine.UI;

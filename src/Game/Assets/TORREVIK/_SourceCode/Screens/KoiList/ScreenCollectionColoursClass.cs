@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using lib.utils.Common;
+using static lib.utils.Common;
 using lib.locale;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using lib.utils.Common;
+using static lib.utils.Common;
 using lib.locale;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
-using lib.utils.Common;
+using static lib.utils.Common;
 using lib.locale;
 using UnityEngine;
 using UnityEngine.UI;
+using Zenfish.MiniGame;
 
 /// <summary>
 /// All the colours that can exist with a given pattern.
@@ -221,7 +222,7 @@ public class ScreenDragonsColoursClass : ScreenPanelListClass
 	
 	public void UpdateShareButton(int inIndex)
 	{
-		ListItemDataClassBase data = ListCollection.GetItem(inIndex).Data;
+		ListItemDataBaseClass data = ListCollection.GetItem(inIndex).Data;
 		bool collected = ((ListItemDataColourClass) data).Collected;
 		
 		_shareButton.gameObject.SetActive(collected);
@@ -238,7 +239,7 @@ public class ScreenDragonsColoursClass : ScreenPanelListClass
 			int patternIndex = _patternIndex;
 			int baseIndex = (int) Mathf.Floor(inData.ColourIndex / 8);
 			int spotIndex = inData.ColourIndex % 8;
-			ZKNativeShare.Obj.ShareDragon(patternIndex, baseIndex, spotIndex);
+			ZKNativeShare.Obj.ShareDragon(patternIndex, baseIndex, spotIndex, false);
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using lib.utils;
 
 public class ScreenPondClass : ScreenPanelBaseClass
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using lib.locale;
+using lib.utils;
 
 public class ScreenPanelBaseClass : MonoBehaviour
 {

@@ -1,0 +1,72 @@
+// Stands in for Unity's UnityEngine.Social and the local user of UnityEngine.SocialPlatforms: no sign-in service is here, so nobody is signed in unless a test calls EngineHost.SignInForTest.
+using System;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine.SocialPlatforms
+{
+	public interface ILocalUser
+	{
+		bool authenticated { get; }
+		string id { get; }
+		string userName { get; }
+		void Authenticate(Action<bool> callback);
+	}
+
+	internal sealed class StandInLocalUser : ILocalUser
+	{
+		internal string _signInId;
+
+		public bool authenticated { get; private set; }
+		public string id { get { return authenticated ? _signInId : ""; } }
+		public string userName { get { return authenticated ? "Player " + _signInId : ""; } }
+
+		public void Authenticate(Action<bool> callback)
+		{
+			authenticated = _signInId != null;
+			if (callback != null)
+			{
+				callback(authenticated);
+			}
+		}
+
+		internal void SignOut()
+		{
+			_signInId = null;
+			authenticated = false;
+		}
+	}
+}
+
+namespace UnityEngine
+{
+	public static class Social
+	{
+		internal static readonly StandInLocalUser _localUser = new StandInLocalUser();
+
+		public static ILocalUser localUser { get { return _localUser; } }
+
+		public static void ReportScore(long score, string board, Action<bool> callback)
+		{
+			if (callback != null)
+			{
+				callback(_localUser.authenticated);
+			}
+		}
+
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (callback != null)
+			{
+				callback(_localUser.authenticated);
+			}
+		}
+
+		public static void ShowLeaderboardUI()
+		{
+		}
+
+		public static void ShowAchievementsUI()
+		{
+		}
+	}
+}
