@@ -99,7 +99,7 @@ public class PreyManagerClass
 				switch (preyType)
 				{
 				case "Dart":
-					nextPrey = PrefabInstantiator.Obj.MakePreyDart().GetComponent<PreyDartClass>();
+					nextPrey = PrefabInstantiator.Obj.MakePreyDart().GetComponent<PreyMinnowClass>();
 					break;
 				case "Jelly":
 					nextPrey = PrefabInstantiator.Obj.MakePreyJelly().GetComponent<PreyJellyClass>();

@@ -1,0 +1,3 @@
+public delegate void HandleErrorDelegate(string inMessage, bool inSilent);
+
+public delegate void OutputAppendTextDelegate(string inText, uint inFlags);

@@ -1,0 +1,17 @@
+// the phases of the loading screen's progress bar
+public enum LoadingPhase
+{
+	LOADING_ASSET_BUNDLE,
+	LOAD_MAIN_SCENE,
+	GAME_CONTROLLER_AWAKE,
+	LOADING_AUDIO,
+	LOADING_SERVER_ASSETS,
+	DOWNLOADING_PONDDATA_JSON,
+	DOWNLOADING_GEMSDATA_JSON,
+	DOWNLOADING_LOC,
+	DOWNLOADING_ITEMDATA_JSON,
+	DOWNLOADING_GAMESERVICESDATA_JSON,
+	PROGRESS_BAR_OFFSET
+}
+
+public delegate void LoadingScreenEventHandler(LoadingPhase inPhase, float inProgress);

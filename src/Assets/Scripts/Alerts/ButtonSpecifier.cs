@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class ButtonSpecifier
+{
+	private string _text;
+	private UnityAction _callback;
+	private bool _isCancel;
+	private Sprite _sprite;
+
+	public ButtonSpecifier(string inText, UnityAction inCallback = null, bool inIsCancel = false, Sprite sprite = null)
+	{
+		_text = inText;
+		_callback = inCallback;
+		_isCancel = inIsCancel;
+		_sprite = sprite;
+	}
+
+	public string Text
+	{
+		get { return _text; }
+	}
+
+	public UnityAction Callback
+	{
+		get { return _callback; }
+	}
+
+	public bool IsCancel
+	{
+		get { return _isCancel; }
+	}
+
+	public Sprite Sprite
+	{
+		get { return _sprite; }
+	}
+}

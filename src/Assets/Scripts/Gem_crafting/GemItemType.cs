@@ -1,0 +1,7 @@
+// the "type" strings of GemsData rows
+public enum GemItemType
+{
+	gem,
+	portal,
+	prey
+}

@@ -1,0 +1,20 @@
+// Namespaces of the game's own libraries that some files import but whose types they do not use.
+namespace lib.animation { internal static class NamespacePlaceholder { } }
+namespace lib.asset { internal static class NamespacePlaceholder { } }
+namespace lib.controls { internal static class NamespacePlaceholder { } }
+namespace lib.defs { internal static class NamespacePlaceholder { } }
+namespace lib.dialogue { internal static class NamespacePlaceholder { } }
+namespace lib.mographlog { internal static class NamespacePlaceholder { } }
+namespace lib.netsim { internal static class NamespacePlaceholder { } }
+namespace lib.rest { internal static class NamespacePlaceholder { } }
+namespace lib.sbs { internal static class NamespacePlaceholder { } }
+namespace lib.simple { internal static class NamespacePlaceholder { } }
+namespace lib.social { internal static class NamespacePlaceholder { } }
+namespace lib.sound { internal static class NamespacePlaceholder { } }
+namespace lib.storage { internal static class NamespacePlaceholder { } }
+namespace lib.ui { internal static class NamespacePlaceholder { } }
+namespace lib.widgets { internal static class NamespacePlaceholder { } }
+namespace init_ex_c { internal static class NamespacePlaceholder { } }
+namespace Zoo { internal static class NamespacePlaceholder { } }
+namespace URLLoaderNameSpace { internal static class NamespacePlaceholder { } }
+namespace URLVariablesNameSpace { internal static class NamespacePlaceholder { } }
