@@ -338,6 +338,15 @@ public partial class GameServerStandIn
 		return new ReplyClass("ok").Add("list", GamesMatchingSocialIds(inPlayer));
 	}
 
+	// A store purchase the client has been paid for: the pack's pearls (var4 = product id, var5 = the store's receipt).
+	private ReplyClass ProcessInAppPurchase(RequestClass inRequest, PlayerClass inPlayer)
+	{
+		JsonNode product = _data.PearlProduct(inRequest["var4"]);
+		if (product == null || string.IsNullOrEmpty(inRequest["var5"])) return new ReplyClass("ok_invalidPurchase");
+		inPlayer.Pearls += ServerDataClass.Int(product["quantity"]);
+		return new ReplyClass("ok").Add("pc", inPlayer.Pearls);
+	}
+
 	private ReplyClass SendSupportMessage(RequestClass inRequest, PlayerClass inPlayer)
 	{
 		inPlayer.SupportEmail = FromBase64(inRequest["var4"]);

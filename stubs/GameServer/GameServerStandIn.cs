@@ -277,6 +277,7 @@ public partial class GameServerStandIn
 			case "GetGamesMatchingSocialIDs":
 			case "SendSupportMessage":
 			case "GetSupportHistory":
+			case "ProcessInAppPurchase":
 				if (player == null)
 				{
 					// A device this server does not know (e.g. the server was restarted): the client reloads its start data.
@@ -313,6 +314,7 @@ public partial class GameServerStandIn
 			case "RestoreGameOverExistingID": return RestoreGameOverExistingID(inRequest, inPlayer);
 			case "GetGamesMatchingSocialIDs": return GetGamesMatchingSocialIDs(inPlayer);
 			case "SendSupportMessage": return SendSupportMessage(inRequest, inPlayer);
+			case "ProcessInAppPurchase": return ProcessInAppPurchase(inRequest, inPlayer);
 			default: return GetSupportHistory(inPlayer);
 		}
 	}

@@ -106,6 +106,20 @@ public class ServerDataClass
 		return int.TryParse(prices[index].Trim(), out price) ? price : -1;
 	}
 
+	// The pearl pack of ItemData.pearls_18_27 with that store product id.
+	public JsonNode PearlProduct(string inProductId)
+	{
+		if (ItemData == null) return null;
+		foreach (JsonNode section in Array(ItemData["pearls_18_27"]))
+		{
+			foreach (JsonNode item in Array(section))
+			{
+				if (item != null && Str(item["type"]) == "inAppPurchase" && Str(item["id"]) == inProductId) return item;
+			}
+		}
+		return null;
+	}
+
 	// The reward-video item of ItemData.pearls_18_27 with that incentiveId.
 	public JsonNode IncentivisedItem(string inIncentiveId)
 	{

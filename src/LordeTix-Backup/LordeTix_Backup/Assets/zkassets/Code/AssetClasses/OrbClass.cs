@@ -396,8 +396,8 @@ public class OrbClass : EasyMonoBehaviour
 				TempObjectsPool._vector2.Normalize().Scale(MAX_ORB_SPEED); 
 			}
 
-			speedX = TempObjectsPool._point.x;
-			speedY = TempObjectsPool._point.y;
+			speedX = TempObjectsPool._vector2.x;
+			speedY = TempObjectsPool._vector2.y;
 
 			_acceleratorX.Setup( _accelerateToDestinationX, _orb.x, speedX, 300, 0 );
 			_acceleratorY.Setup( _accelerateToDestinationY, _orb.y, speedY, 300, 0 );
