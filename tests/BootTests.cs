@@ -1,0 +1,19 @@
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[Collection("Game")]
+public class StartBootTests
+{
+	public StartBootTests(GameFixture inFixture) { }
+
+	// A1: the boot scene's ScreenLoadingClass starts the chain; the pond starts with the new player's koi and the loading scene is cleared.
+	[Fact]
+	public void BootReachesThePondWithTheNewPlayersKoi()
+	{
+		Assert.True(GameFixture.GameStarted);
+		Assert.False(SceneManager.GetSceneByName("loadingScreen").isLoaded);
+		Assert.Equal(1, PondClass.Obj.Fish.Genetics.Fid);
+		Assert.NotNull(GameFixture.Server.GetPlayer(GameFixture.DeviceId));
+		Assert.True(GameController.Obj.screenNavigator.activeScreen is ScreenPondClass);
+	}
+}
