@@ -10,10 +10,9 @@ public class StartBootTests
 	[Fact]
 	public void BootReachesThePondWithTheNewPlayersKoi()
 	{
-		Assert.True(GameFixture.GameStarted);
 		Assert.False(SceneManager.GetSceneByName("loadingScreen").isLoaded);
-		Assert.Equal(1, PondClass.Obj.Fish.Genetics.Fid);
+		Assert.Equal(1, GameFixture.StartFid);
 		Assert.NotNull(GameFixture.Server.GetPlayer(GameFixture.DeviceId));
-		Assert.True(GameController.Obj.screenNavigator.activeScreen is ScreenPondClass);
+		Assert.True(GameFixture.StartScreen is ScreenPondClass);
 	}
 }

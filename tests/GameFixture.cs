@@ -35,7 +35,13 @@ public sealed class GameFixture
 		Assert.True(EngineHost.RunUntil(() => FindAlert("In-App Purchases") != null, 90), "no in-app purchase notice:\n" + string.Join("\n", System.Linq.Enumerable.TakeLast(EngineHost.LogLines, 300)));
 		FindAlert("In-App Purchases").PressButton(0);
 		Assert.True(EngineHost.RunUntil(() => GameStarted, 90), "the game did not reach the pond:\n" + string.Join("\n", System.Linq.Enumerable.TakeLast(EngineHost.LogLines, 300)));
+		StartFid = PondClass.Obj.Fish.Genetics.Fid;
+		StartScreen = GameController.Obj.screenNavigator.activeScreen;
 	}
+
+	// What the pond started with, before any test played.
+	public static int StartFid;
+	public static ScreenPanelBaseClass StartScreen;
 
 	public static bool GameStarted
 	{
