@@ -91,7 +91,7 @@ public class PossibleOffspringsDiagramClass : MonoBehaviour
 			else
 			{
 				_possibleOffsprings.Add(koiList[i]);
-				_tickImageUiList.Add(koiList[i].transform.parent.GetComponentInChildren<Image>());
+				_tickImageUiList.Add(koiList[i].transform.parent.GetComponentInChildren<Image>(true));
 			}
 		}
 
@@ -177,7 +177,7 @@ public class PossibleOffspringsDiagramClass : MonoBehaviour
 			FishAnimationClass offspring = null;
 			if (_tickImageUiList.Count > i && _tickImageUiList[i] != null)
 			{
-				tickImage = _tickImageUiList[i].GetComponentInChildren<Image>();
+				tickImage = _tickImageUiList[i].GetComponentInChildren<Image>(true);
 				offspring = _possibleOffsprings[i];
 				offspring.Initialise(permutation.SkinPatternIndex, permutation.ColourBaseIndex, permutation.ColourSpotIndex, false, false, true, 0f);
 				offspring.gameObject.SetActive(true);

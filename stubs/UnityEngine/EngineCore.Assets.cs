@@ -351,7 +351,15 @@ namespace UnityEngine
 			}
 			if (inValue is Events.UnityEventBase)
 			{
-				return Activator.CreateInstance(t, true);
+				// run-time listeners stay behind; persistent ones come along, a target inside the copied object pointing to its copy
+				Events.UnityEventBase copy = (Events.UnityEventBase)Activator.CreateInstance(t, true);
+				foreach (Delegate call in ((Events.UnityEventBase)inValue)._persistent)
+				{
+					Object target = call.Target as Object;
+					Object mapped;
+					copy._persistent.Add((object)target != null && inMap.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(call.GetType(), mapped, call.Method) : call);
+				}
+				return copy;
 			}
 			if (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{

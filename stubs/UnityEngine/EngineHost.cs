@@ -208,6 +208,19 @@ namespace UnityEngine
 			Input._mouseHeld = inButtonDown;
 		}
 
+		// ---- persistent listeners ----
+
+		// A call as a scene or prefab file holds it (an Inspector-wired listener): it survives RemoveAllListeners, and Instantiate copies it, retargeted to the copy.
+		public static void AddPersistentListener(UnityEngine.Events.UnityEvent inEvent, UnityEngine.Events.UnityAction inCall)
+		{
+			inEvent._persistent.Add(inCall);
+		}
+
+		public static void AddPersistentListener<T0>(UnityEngine.Events.UnityEvent<T0> inEvent, UnityEngine.Events.UnityAction<T0> inCall)
+		{
+			inEvent._persistent.Add(inCall);
+		}
+
 		// Makes Input.GetKeyDown(inKey) true during the next frame.
 		public static void PressKey(KeyCode inKey)
 		{

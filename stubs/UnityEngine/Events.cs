@@ -1,4 +1,4 @@
-// Stands in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with run-time listeners (AddListener/RemoveListener/RemoveAllListeners/Invoke).
+// Stands in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with run-time listeners (AddListener/RemoveListener/RemoveAllListeners/Invoke) and the persistent ones a scene or prefab holds (EngineHost.AddPersistentListener).
 using System;
 using System.Collections.Generic;
 
@@ -11,6 +11,8 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		[NonSerialized] internal readonly List<Delegate> _listeners = new List<Delegate>();
+		// the calls a scene or prefab file holds (persistent listeners): run before the run-time ones, kept by RemoveAllListeners, copied by Instantiate
+		[NonSerialized] internal readonly List<Delegate> _persistent = new List<Delegate>();
 
 		public void RemoveAllListeners()
 		{
@@ -36,7 +38,9 @@ namespace UnityEngine.Events
 
 		internal Delegate[] Snapshot()
 		{
-			return _listeners.ToArray();
+			List<Delegate> calls = new List<Delegate>(_persistent);
+			calls.AddRange(_listeners);
+			return calls.ToArray();
 		}
 	}
 

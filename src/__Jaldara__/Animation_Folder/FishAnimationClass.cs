@@ -109,7 +109,7 @@ public class FishAnimationClass : EasyMonoBehaviour
             _timeAccumulator = 0;
             _tailTimeAccumulator = 0;
 
-            _skinRenderer = GetComponentInChildren<SkinnedMeshRenderer>();
+            _skinRenderer = GetComponentInChildren<SkinnedMeshRenderer>(true);
             _bones = _skinRenderer.bones;
             _bonesRotation = new float[_bones.Length];
             _q = new Quaternion[_bones.Length];

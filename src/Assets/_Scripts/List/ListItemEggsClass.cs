@@ -69,7 +69,7 @@ public class ListItemEggsClass : ListItemBaseClass
 		{
 			_eggData = listItemDataEggClass.Egg;
 			_isEggReady = _eggData.ClientSecondsRemainingUntilHatch < 0;
-			_uiEgg = ((Component)_slotData).GetComponentInChildren<EggClass>();
+			_uiEgg = ((Component)_slotData).GetComponentInChildren<EggClass>(true);
 			_uiEgg.Initialise(_eggData, EggClass.EggMode.INCUBATING);
 			_uiEgg.alpha = 1f;
 		}
