@@ -71,6 +71,40 @@ public class PopupTests
 		Assert.True(GameFixture.RunUntil(() => !claim.gameObject.activeSelf, 10), Log());
 	}
 
+	// D2: the final symbol activated in the level unlock popup (CRAFT of its row); after the ascension the rewards popup gives the ascension's dragon points and pearls,
+	// the dragon points unlock the first collector's pattern, and its popup leads to the collector's koi shop.
+	[Fact]
+	public void PopupLevelUnlockAscensionRewardsAndCollectorsPattern()
+	{
+		KoiClass stays = AscendingKoi(false);
+		int pearls = Data.PremiumCurrency, fid = PondClass.Obj.Fish.Genetics.Fid;
+		PondClass.Obj.GemCraftingButtonController.GemCraftingButton.onClick.Invoke();
+		PopupLevelUnlockClass unlock = (PopupLevelUnlockClass)PopupManagerClass.Obj.GetPopup("LevelUnlock");
+		Assert.True(Shown(unlock), Log());
+		List<CraftPanelClass> rows = Get<List<CraftPanelClass>>(unlock, "_unlockEquationRowList");
+		CraftPanelClass portalRow = rows.Last(r => r.gameObject.activeSelf);
+		Assert.Equal("Activate", portalRow.CraftButton.name);
+		portalRow.CraftButton.onClick.Invoke();
+		Assert.True(GameFixture.RunUntil(() => !unlock.gameObject.activeSelf, 10), Log());
+
+		PopupShareClass share = (PopupShareClass)PopupManagerClass.Obj.GetPopup("Share");
+		SwimToThePortalUntil(() => IsShown(share));
+		Tap(share, "_continueButton");
+		PopupRewardsClass rewards = (PopupRewardsClass)PopupManagerClass.Obj.GetPopup("Rewards");
+		Assert.True(Shown(rewards), Log());
+		Assert.Equal(100, Data.DragonPoints);
+		Assert.Equal(pearls + 5, Data.PremiumCurrency);
+		// the server had the CRAFT of the symbol's row, then OPEN_PORTAL: the koi became a dragon
+		Assert.True(GameFixture.RunUntil(() => Player.GetFish(fid) == null && Player.DragonPoints == 100, 5), Log());
+
+		Tap(rewards, "_continueButton");
+		PopupUnlockCollectorsPatternClass collectors = (PopupUnlockCollectorsPatternClass)PopupManagerClass.Obj.GetPopup(typeof(PopupUnlockCollectorsPatternClass));
+		Assert.True(Shown(collectors), Log());
+		Tap(collectors, "_yesButton");
+		Assert.True(GameFixture.RunUntil(() => Nav.activeScreen.name == "Screen_ShopChooseCollectorsPattern", 10), Log());
+		BackToThePond(stays);
+	}
+
 	// D2: a koi accepted from the inbox completes its pattern's common colours: the server's CLAIM_FISH reply opens the rewards popup,
 	// and the collection's reward (pearls and dragon points) is given on the client and the server.
 	[Fact]
@@ -124,7 +158,7 @@ public class PopupTests
 		{
 			Assert.True(GameFixture.RunUntil(() => GameFixture.FindAlert("release egg") != null, 10), Log());
 			GameFixture.FindAlert("release egg").PressButton("Yes");
-			GameClass.Obj.CommunicationsTickHandler();
+			GameClass.Obj.CommunicationsTickHandler();	// the next tick
 		}
 		Assert.True(GameFixture.RunUntil(() => !popup.gameObject.activeSelf, 10), Log());
 		Assert.Null(Data.NewEgg);
@@ -199,7 +233,7 @@ public class PopupTests
 		Assert.Equal(inListed, PopupRestoreGameClass.HasData());
 	}
 
-	// D5: after the ascension cutscene the share popup opens (without pausing); Share hands the new dragon's picture and text to the device's share sheet and the popup stays.
+	// D5: after the ascension cutscene the share popup opens; Share hands the new dragon's picture and text to the device's share sheet and the popup stays.
 	[Fact]
 	public void PopupShareTheDragonAfterAscension()
 	{
@@ -248,7 +282,8 @@ public class PopupTests
 		inToggle.OnPointerUp(pointer);
 	}
 
-	// The pond koi grown up on the server (and a free koi slot), the game's refresh; the partner of the next tick is wooed (the koi steered to it) and mated: the new egg popup opens.
+	// The pond koi grown up, fast and agile on the server (and a free koi slot), the game's refresh; the partner of the next tick is chased until wooed (the koi steered
+	// to it) and mated, the server's MATE reply gives the egg: the new egg popup opens.
 	static PopupNewEggClass MateForNewEgg()
 	{
 		RefreshWith(() =>
@@ -256,6 +291,7 @@ public class PopupTests
 			KoiClass koi = Player.GetFish(PondClass.Obj.Fish.Genetics.Fid);
 			koi.Xp = Math.Max(koi.Xp, 1000);
 			koi.MaxVelocity = "0^10^10";
+			koi.AgilityBonus = "0^10^10";
 			Player.FishSlots = Math.Max(Player.FishSlots, Player.Fish.Count + 1);
 		});
 		// the next ticks: a partner the refresh sent away is spurned first, then a new one comes
@@ -279,8 +315,8 @@ public class PopupTests
 		return popup;
 	}
 
-	// A second koi on the server at the last portal level (its final symbol activated or, with inActivated false, ready to activate), played in the pond after the game's refresh;
-	// no dragon points yet, nor the first collector's pattern. Returns the koi that stays.
+	// A second koi on the server at the last portal level (its final symbol activated or, with inActivated false, ready to activate), young (no partner comes) and fast,
+	// played in the pond after the game's refresh; no dragon points yet, nor the first collector's pattern. Returns the koi that stays.
 	static KoiClass AscendingKoi(bool inActivated)
 	{
 		KoiClass stays = null;
@@ -290,7 +326,7 @@ public class PopupTests
 			KoiClass koi = stays.Copy();
 			koi.Fid = Player.NextFid++;
 			koi.Gems = LastPortalGems(inActivated);
-			koi.Xp = 1000;
+			koi.Xp = 1;
 			koi.MaxVelocity = "0^10^10";
 			Player.Fish.Add(koi);
 			Player.FishSlots = Math.Max(Player.FishSlots, Player.Fish.Count);

@@ -77,7 +77,7 @@ public class FishControlClass : MovingObject
 		float levelScale = 0.44f + Mathf.Min(level, MAX_LEVEL_SCALE) * 0.14f;
 		_levelScale = levelScale;
 		_vertebraeSpacing = MAX_FISH_LENGTH * _levelScale / NUMBER_OF_VERTEBRAE;
-		SkinnedMeshRenderer smr = GetComponentInChildren<SkinnedMeshRenderer>();
+		SkinnedMeshRenderer smr = GetComponentInChildren<SkinnedMeshRenderer>(true);
 		Transform hips = smr.bones[0];
 		Transform fish = hips.parent;
 		Vector3 localScale = fish.localScale;
