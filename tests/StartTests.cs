@@ -170,18 +170,7 @@ public class StartTests
 		string root = null;
 		using (StartListener listener = new StartListener((path, form, body) => path.EndsWith("CommunicationsTick.php") ? inReply.Replace("{wrongSeq}", (uint.Parse(form["seq"]) + 7).ToString()) : PassOn(root, path, body)))
 		{
-			listener.Gate.Reset();
-			root = SetRootUrl(listener.Url);
-			try
-			{
-				GameClass.Obj.CommunicationsTickHandler();
-				Assert.True(GameFixture.RunUntil(() => listener.Received("CommunicationsTick.php").Count > 0, 10), "no tick sent");
-			}
-			finally
-			{
-				SetRootUrl(root);
-				listener.Gate.Set();
-			}
+			SendTickThrough(listener, out root);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.FindAlert(CRASH_TEXT) != null, 10), "no error alert");
 		}
 		Assert.True(GameFixture.RunUntil(() => GameFixture.Server.ErrorReports.Skip(reports).Any(r => r.Contains(inReported) && !r.Contains("(silent)")), 10), "not reported");
@@ -378,20 +367,26 @@ public class StartTests
 			return string.Join("&", fields);
 		}))
 		{
-			listener.Gate.Reset();
-			root = SetRootUrl(listener.Url);
-			try
-			{
-				GameClass.Obj.CommunicationsTickHandler();
-				Assert.True(GameFixture.RunUntil(() => listener.Received("CommunicationsTick.php").Count > 0, 10), "no tick sent");
-			}
-			finally
-			{
-				SetRootUrl(root);
-				listener.Gate.Set();
-			}
+			SendTickThrough(listener, out root);
 			List<string> sent = Data.SentSessionQueue.Select(s => s.SessionId).ToList();
 			Assert.True(GameFixture.RunUntil(() => !Data.SentSessionQueue.Any(s => sent.Contains(s.SessionId)), 10), "no tick reply");
+		}
+	}
+
+	// Points the game at the listener and sends a tick; once the listener has it, points the game back at the server stand-in (its root URL in outRoot) and lets the listener answer.
+	static void SendTickThrough(StartListener inListener, out string outRoot)
+	{
+		inListener.Gate.Reset();
+		outRoot = SetRootUrl(inListener.Url);
+		try
+		{
+			GameClass.Obj.CommunicationsTickHandler();
+			Assert.True(GameFixture.RunUntil(() => inListener.Received("CommunicationsTick.php").Count > 0, 10), "no tick sent");
+		}
+		finally
+		{
+			SetRootUrl(outRoot);
+			inListener.Gate.Set();
 		}
 	}
 
