@@ -87,13 +87,14 @@ public class StartTests
 		}
 	}
 
-	// A3: the device id is the PlayerPrefs last-resort id (no Android id here), the player is "n" + it, and a request carries var1/var2/var3.
+	// A3: the device id is the Android id (no fallback, no platform error at start), the player is "n" + it, and a request carries var1/var2/var3.
 	[Fact]
 	public void StartRequestsCarryTheDeviceIdPlatformAndHash()
 	{
 		string deviceId = PlatformInterfaceClass.DeviceId;
-		Assert.Equal(22, deviceId.Length);
-		Assert.Equal(PlayerPrefs.GetString("lastResortIdKey"), deviceId);
+		Assert.Matches("^[0-9a-f]{16}$", deviceId);
+		Assert.False(PlayerPrefs.HasKey("lastResortIdKey"));
+		Assert.Null(PlatformInterfaceClass.Error);
 		Assert.Equal("n" + deviceId, PlatformInterfaceClass.Uid);
 		Assert.Equal("n" + deviceId, Data.PlayerProfile.Uid);
 		Assert.Equal("n" + deviceId, Player.Uid);
@@ -299,14 +300,27 @@ public class StartTests
 		}
 	}
 
+	// an achievement earned while signed in to Google Play Games reaches the sign-in service too
 	[Fact]
 	public void StartTickReplyAchievementsUnlockAndReward()
 	{
 		int index = Enumerable.Range(0, GameClass.Obj.GameServicesData["achievements"].Count).First(i => Data.GetAchievementProgress(i) == 0f);
 		string rewards = GameClass.Obj.GameServicesData["achievements"][index]["rewards"].Value;
+		string googlePlayId = GameClass.Obj.GameServicesData["achievements"][index]["googlePlayGamesID"].Value;
+		EngineHost.SignInForTest("gpg-achiever");
+		GameServicesClass.Connect();
+		Assert.True(GameFixture.RunUntil(() => Player.GooglePlayUid == "gpg-achiever" && Data.SentSessionQueue.Count == 0, 10), "not signed in on the server");
 		int pearls = Data.PremiumCurrency;
 		int dragonPoints = Data.DragonPoints;
-		TickWithReplyField("achievements", (1 << index).ToString());
+		try
+		{
+			TickWithReplyField("achievements", (1 << index).ToString());
+		}
+		finally
+		{
+			GameServicesClass.Disconnect();
+		}
+		Assert.Equal(100.0, Social.ReportedProgress[googlePlayId]);
 		Assert.Equal(1f, Data.GetAchievementProgress(index));
 		Assert.Equal(pearls + GameClass.Obj.PondData["rewards"][rewards]["pearls"].AsInt, Data.PremiumCurrency);
 		Assert.Equal(dragonPoints + GameClass.Obj.PondData["rewards"][rewards]["d_points"].AsInt, Data.DragonPoints);

@@ -1,6 +1,8 @@
-// Stands in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass, AndroidJavaRunnable) on a machine with no Android device: Java calls do nothing and answer null/default
-// (a Java object where an object is asked for), so the game's own fallbacks run (e.g. PlatformInterfaceClass falls back to the MAC file, then PlayerPrefs).
+// Stands in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass, AndroidJavaRunnable): Java calls do nothing and answer null/default
+// (a Java object where an object is asked for), but for the device's id: Settings$Secure.getString(contentResolver, ANDROID_ID) answers an id
+// made once and kept in the stand-in's data folder, as a device keeps its id.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -31,6 +33,10 @@ namespace UnityEngine
 
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
+			if (_className == SecureClass && methodName == "getString" && args.Length == 2 && (string)args[1] == AndroidIdName)
+			{
+				return (ReturnType)(object)AndroidId();
+			}
 			return NoDeviceValue<ReturnType>();
 		}
 
@@ -45,11 +51,29 @@ namespace UnityEngine
 
 		public FieldType GetStatic<FieldType>(string fieldName)
 		{
+			if (_className == SecureClass && fieldName == "ANDROID_ID")
+			{
+				return (FieldType)(object)AndroidIdName;
+			}
 			return NoDeviceValue<FieldType>();
 		}
 
 		public void Dispose()
 		{
+		}
+
+		private const string SecureClass = "android.provider.Settings$Secure";
+		private const string AndroidIdName = "android_id";
+
+		// the device's id: 16 hex digits, made on first use and kept in the data folder
+		private static string AndroidId()
+		{
+			string path = Path.Combine(EngineHost.DataPath, "android_id");
+			if (!File.Exists(path))
+			{
+				File.WriteAllText(path, Guid.NewGuid().ToString("N").Substring(0, 16));
+			}
+			return File.ReadAllText(path);
 		}
 
 		private static T NoDeviceValue<T>()

@@ -105,7 +105,7 @@ public class GameController : MonoBehaviour
 
         if (!string.IsNullOrEmpty(platformInterfaceError))
         {
-            GameClass.HandleError(platformInterfaceError, true);
+            GameClass.HandleError(platformInterfaceError, false);
         }
 
         //Analytics

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Facebook.Unity;
+using SimpleJSON;
+using lib.locale;
 
 public class FacebookClass
 {
@@ -13,6 +15,7 @@ public class FacebookClass
 	private HandleErrorDelegate _errorHandler;
 	private bool _initialised;
 	private bool _connecting;
+	private string _myPictureUrl = string.Empty;
 	private readonly List<string> _friendsPlatformUids = new List<string>();
 	private readonly List<UserProfileClass> _friendsSocialDataList = new List<UserProfileClass>();
 
@@ -61,7 +64,7 @@ public class FacebookClass
 
 	public string MyPictureURL
 	{
-		get { return string.Empty; }
+		get { return _myPictureUrl; }
 	}
 
 	public List<string> FriendsPlatformUids
@@ -139,7 +142,16 @@ public class FacebookClass
 		else
 		{
 			Debug.Log("FacebookClass: connected as " + Uid);
+			FB.API("/me?fields=picture", HttpMethod.GET, MyPictureResultHandler);
 			Raise(FacebookConnectedHandler);
+		}
+	}
+
+	private void MyPictureResultHandler(IGraphResult inResult)
+	{
+		if (string.IsNullOrEmpty(inResult.Error))
+		{
+			_myPictureUrl = JSON.Parse(inResult.RawResult)["picture"]["data"]["url"].Value;
 		}
 	}
 
@@ -149,6 +161,7 @@ public class FacebookClass
 		{
 			FB.LogOut();
 		}
+		_myPictureUrl = string.Empty;
 		_friendsPlatformUids.Clear();
 		_friendsSocialDataList.Clear();
 		Raise(FacebookDisconnected);
@@ -160,16 +173,41 @@ public class FacebookClass
 		_friendsSocialDataList.Clear();
 		if (Connected)
 		{
-			Raise(FriendProfilesReceived);
+			FB.API("/me/friends?fields=id,name,picture", HttpMethod.GET, FriendProfilesResultHandler);
 		}
+	}
+
+	private void FriendProfilesResultHandler(IGraphResult inResult)
+	{
+		if (!string.IsNullOrEmpty(inResult.Error))
+		{
+			Debug.Log("FacebookClass: could not get the friends: " + inResult.Error);
+			return;
+		}
+
+		foreach (JSONNode friend in JSON.Parse(inResult.RawResult)["data"].Children)
+		{
+			UserProfileClass profile = new UserProfileClass();
+			profile.Uid = profile.PlatformId = friend["id"].Value;
+			profile.Name = friend["name"].Value;
+			profile.PictureUrl = friend["picture"]["data"]["url"].Value;
+			_friendsPlatformUids.Add(profile.PlatformId);
+			_friendsSocialDataList.Add(profile);
+		}
+		Raise(FriendProfilesReceived);
 	}
 
 	public void ShowFriendInvite()
 	{
 		if (Connected)
 		{
-			Debug.Log("FacebookClass: the friend invite dialog is not available");
+			FB.AppRequest(Loc.T("Come and play Zen Koi with me!", "IDS_FB_INVITE_MESSAGE"), title: Loc.T("Invite friends", "IDS_FB_INVITE_TITLE"), callback: InviteResultHandler);
 		}
+	}
+
+	private void InviteResultHandler(IAppRequestResult inResult)
+	{
+		Debug.Log("FacebookClass: friend invite " + (inResult.Cancelled ? "cancelled" : !string.IsNullOrEmpty(inResult.Error) ? "failed: " + inResult.Error : "sent"));
 	}
 
 	private void Raise(EventHandler inEvent)

@@ -51,6 +51,7 @@ public static class InAppPurchaseStore
 			gameData.SetFlag(true, userFlag);
 		}
 		game.FlagPayingPlayer = true;
+		gameData.StorePurchaseSuccessful();
 		game.ServerPhp.ProcessInAppPurchase(inProductId, inAnswer);
 	}
 

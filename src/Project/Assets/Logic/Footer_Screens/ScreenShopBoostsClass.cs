@@ -152,7 +152,7 @@ public class ScreenShopBoostsClass : ScreenShopCategoryBaseClass
 			UpdateBoostCounts();
 
 			float nGrowthTime = 0.5f;
-			if (_lastItemData.Id.EndsWith("SP") && _speedBoostCountGroup != null)
+			if (_lastItemData.Id.StartsWith("BS") && _speedBoostCountGroup != null)
 			{
 				// Pop up the counter a bit.
 				Tween tween = new Tween(_speedBoostCountGroup, nGrowthTime, Transitions.LINEAR, true);
@@ -161,7 +161,7 @@ public class ScreenShopBoostsClass : ScreenShopCategoryBaseClass
 				tween.Activate();
 			}
 			
-			if (_lastItemData.Id.EndsWith("AG") && _agilityBoostCountGroup != null)
+			if (_lastItemData.Id.StartsWith("BA") && _agilityBoostCountGroup != null)
 			{
 				// Pop up the counter a bit.
 				Tween tween = new Tween(_agilityBoostCountGroup, nGrowthTime, Transitions.LINEAR, true);
