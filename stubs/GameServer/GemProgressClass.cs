@@ -21,7 +21,6 @@ public class GemProgressClass
 
 	public int Level { get { return _level; } }
 	public bool PortalCrafted { get { return _state >= 1; } }
-	public bool PortalOpened { get { return _state == 2; } }
 
 	public static string InitialString(ServerDataClass inData, int inLevel)
 	{

@@ -10,14 +10,9 @@ public static class AppStore
 	private static bool _payNext;
 	private static int _receiptCount;
 
-	public static List<string> PurchaseRequests = new List<string>();
-
-	public static bool Initialised { get; private set; }
-
 	public static void Initialise(IEnumerable<string> inProductIds, Action<bool, string> inDone)
 	{
 		_productIds = new List<string>(inProductIds);
-		Initialised = true;
 		if (inDone != null)
 		{
 			inDone(true, null);
@@ -31,7 +26,6 @@ public static class AppStore
 
 	public static void Purchase(string inProductId, Action<bool, string> inDone)
 	{
-		PurchaseRequests.Add(inProductId);
 		bool paid = _payNext;
 		_payNext = false;
 		if (inDone == null)

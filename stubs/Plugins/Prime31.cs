@@ -9,7 +9,6 @@ namespace Prime31
 		public long secondsFromNow;
 		public string title;
 		public string subtitle;
-		public string tickerText;
 		public bool sound = true;
 		public bool vibrate = true;
 		public string smallIcon;
@@ -22,7 +21,6 @@ namespace Prime31
 			this.secondsFromNow = secondsFromNow;
 			this.title = title;
 			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 

@@ -416,12 +416,6 @@ namespace SimpleJSON
 		private string _data;
 		private Kind _kind;
 
-		public JSONData(string aData)
-		{
-			_data = aData ?? "";
-			_kind = Kind.String;
-		}
-
 		internal JSONData(string aData, Kind aKind)
 		{
 			_data = aData ?? "";

@@ -40,15 +40,6 @@ namespace UnityEngine
 			return NoDeviceValue<ReturnType>();
 		}
 
-		public void CallStatic(string methodName, params object[] args)
-		{
-		}
-
-		public FieldType Get<FieldType>(string fieldName)
-		{
-			return NoDeviceValue<FieldType>();
-		}
-
 		public FieldType GetStatic<FieldType>(string fieldName)
 		{
 			if (_className == SecureClass && fieldName == "ANDROID_ID")

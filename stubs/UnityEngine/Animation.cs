@@ -15,12 +15,6 @@ namespace UnityEngine
 		ClampForever = 8
 	}
 
-	public enum PlayMode
-	{
-		StopSameLayer = 0,
-		StopAll = 4
-	}
-
 	public sealed class AnimationEvent
 	{
 		public string functionName { get; set; } = "";
@@ -60,7 +54,6 @@ namespace UnityEngine
 
 		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 
 		public AnimationEvent[] events
 		{
@@ -74,12 +67,6 @@ namespace UnityEngine
 				}
 				_events.Sort((a, b) => a.time.CompareTo(b.time));
 			}
-		}
-
-		public void AddEvent(AnimationEvent evt)
-		{
-			_events.Add(evt);
-			_events.Sort((a, b) => a.time.CompareTo(b.time));
 		}
 
 		public void SampleAnimation(GameObject go, float time)
@@ -113,13 +100,9 @@ namespace UnityEngine
 		internal bool _fresh;
 		private float _time;
 
-		public AnimationClip clip { get { return _clip; } }
-		public string name { get { return _name; } set { _name = value; } }
 		public float length { get { return _clip != null ? _clip.length : 0f; } }
 		public float speed { get; set; } = 1f;
-		public float weight { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
-		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 
 		public float time
 		{
@@ -258,11 +241,6 @@ namespace UnityEngine
 			get { return FindState(name); }
 		}
 
-		public int GetClipCount()
-		{
-			return States.Count;
-		}
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			_clips.RemoveAll(p => p.Key == newName);
@@ -272,12 +250,6 @@ namespace UnityEngine
 				_states.RemoveAll(s => s._name == newName);
 				_states.Add(MakeState(newName, clip));
 			}
-		}
-
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState s = FindState(name);
-			return s != null ? s._clip : null;
 		}
 
 		public bool Play()
@@ -317,16 +289,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			foreach (AnimationState s in States)
-			{
-				s._enabled = false;
-				s.time = 0f;
-			}
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState s = FindState(name);
-			if (s != null)
 			{
 				s._enabled = false;
 				s.time = 0f;
@@ -420,19 +382,12 @@ namespace UnityEngine
 		internal float _normalizedTime;
 
 		public int shortNameHash { get { return _shortNameHash; } }
-		public int fullPathHash { get { return _shortNameHash; } }
-		public float normalizedTime { get { return _normalizedTime; } }
-		public bool IsName(string name) { return Animator.StringToHash(name) == _shortNameHash; }
 	}
 
 	public sealed class Animator : Behaviour
 	{
 		[NonSerialized] private Dictionary<int, int> _ints = new Dictionary<int, int>();
-		[NonSerialized] private Dictionary<int, float> _floats = new Dictionary<int, float>();
-		[NonSerialized] private Dictionary<int, bool> _bools = new Dictionary<int, bool>();
 		[NonSerialized] private int _stateHash;
-
-		public float speed { get; set; } = 1f;
 
 		public static int StringToHash(string name)
 		{
@@ -447,19 +402,8 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { _stateHash = id; }
-		public void ResetTrigger(string name) { }
-		public void ResetTrigger(int id) { }
 		public void SetInteger(string name, int value) { _ints[StringToHash(name)] = value; }
-		public void SetInteger(int id, int value) { _ints[id] = value; }
-		public int GetInteger(string name) { int v; return _ints.TryGetValue(StringToHash(name), out v) ? v : 0; }
-		public void SetFloat(string name, float value) { _floats[StringToHash(name)] = value; }
-		public float GetFloat(string name) { float v; return _floats.TryGetValue(StringToHash(name), out v) ? v : 0f; }
-		public void SetBool(string name, bool value) { _bools[StringToHash(name)] = value; }
-		public bool GetBool(string name) { bool v; return _bools.TryGetValue(StringToHash(name), out v) && v; }
-		public void Play(string stateName) { _stateHash = StringToHash(stateName); }
-		public void Play(int stateNameHash) { _stateHash = stateNameHash; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{

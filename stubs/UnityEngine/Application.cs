@@ -12,23 +12,6 @@ namespace UnityEngine
 		ReachableViaLocalAreaNetwork
 	}
 
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13
-	}
-
-	public enum SystemLanguage
-	{
-		English = 10,
-		Unknown = 42
-	}
-
 	public enum DeviceType
 	{
 		Unknown,
@@ -53,11 +36,7 @@ namespace UnityEngine
 		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return true; } }
 		public static bool isPlaying { get { return true; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static string version { get { return "2.34"; } }
 		public static string bundleIdentifier { get { return "com.zenkoi.standin"; } }
-		public static string productName { get { return "Zen Koi"; } }
 		public static int targetFrameRate { get { return _targetFrameRate; } set { _targetFrameRate = value; } }
 
 		public static string persistentDataPath
@@ -90,12 +69,6 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			EngineHost.LastOpenedURL = url;
-		}
-
-		internal static void Restart()
-		{
-			_reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			_targetFrameRate = -1;
 		}
 	}
 
@@ -193,7 +166,6 @@ namespace UnityEngine
 		public static string deviceModel { get { return "StandIn"; } }
 		public static string deviceName { get { return "StandIn"; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
-		public static string deviceUniqueIdentifier { get { return "standin-" + Environment.MachineName; } }
 		public static string operatingSystem { get { return "Android OS 7.0 (stand-in)"; } }
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static int processorFrequency { get { return 2000; } }

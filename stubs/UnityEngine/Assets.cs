@@ -1,8 +1,6 @@
 // Stands in for Unity's asset types (Texture, Texture2D, RenderTexture, Sprite, Material, Mesh, AudioClip): blank placeholders that keep the values set on them; encoders give small valid images.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -17,50 +15,27 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		public TextureFormat format { get; private set; }
-
 		internal Texture2D()
 		{
-			format = TextureFormat.RGBA32;
 		}
 
 		public Texture2D(int width, int height)
 		{
 			_width = width;
 			_height = height;
-			format = TextureFormat.RGBA32;
 		}
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
 		{
 			_width = width;
 			_height = height;
-			this.format = format;
 		}
 
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
 		{
 		}
 
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-		}
-
-		public void Apply()
-		{
-		}
-
-		public byte[] EncodeToPNG()
-		{
-			return ImageCodec.BlankPng(_width, _height);
-		}
-
 		public byte[] EncodeToJPG()
-		{
-			return ImageCodec.BlankJpg();
-		}
-
-		public byte[] EncodeToJPG(int quality)
 		{
 			return ImageCodec.BlankJpg();
 		}
@@ -81,13 +56,11 @@ namespace UnityEngine
 	public sealed class RenderTexture : Texture
 	{
 		public static RenderTexture active { get; set; }
-		public int depth { get; set; }
 
 		public RenderTexture(int width, int height, int depth)
 		{
 			_width = width;
 			_height = height;
-			this.depth = depth;
 		}
 	}
 
@@ -95,7 +68,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal Texture2D _texture;
 		[NonSerialized] internal Rect _rect = new Rect(0f, 0f, 8f, 8f);
-		[NonSerialized] internal Vector2 _pivot = new Vector2(4f, 4f);
 		[NonSerialized] internal float _pixelsPerUnit = 100f;
 
 		internal Sprite()
@@ -116,9 +88,6 @@ namespace UnityEngine
 		}
 
 		public Rect rect { get { return _rect; } }
-		public Rect textureRect { get { return _rect; } }
-		public Vector2 pivot { get { return _pivot; } }
-		public float pixelsPerUnit { get { return _pixelsPerUnit; } }
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(_rect.width / _pixelsPerUnit, _rect.height / _pixelsPerUnit, 0f)); } }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
@@ -131,7 +100,6 @@ namespace UnityEngine
 			Sprite s = new Sprite();
 			s._texture = texture;
 			s._rect = rect;
-			s._pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
 			s._pixelsPerUnit = pixelsPerUnit;
 			s._name = texture != null ? texture.name : "";
 			return s;
@@ -173,9 +141,7 @@ namespace UnityEngine
 		public void SetTexture(string name, Texture value) { _textures[name] = value; }
 		public Texture GetTexture(string name) { Texture t; return _textures.TryGetValue(name, out t) ? t : null; }
 		public void SetTextureOffset(string name, Vector2 value) { _offsets[name] = value; }
-		public Vector2 GetTextureOffset(string name) { Vector2 v; return _offsets.TryGetValue(name, out v) ? v : Vector2.zero; }
 		public void SetTextureScale(string name, Vector2 value) { _scales[name] = value; }
-		public Vector2 GetTextureScale(string name) { Vector2 v; return _scales.TryGetValue(name, out v) ? v : Vector2.one; }
 
 		internal override Object CloneAsset()
 		{
@@ -223,32 +189,6 @@ namespace UnityEngine
 			return b.ToArray();
 		}
 
-		internal static byte[] BlankPng(int inWidth, int inHeight)
-		{
-			int w = Math.Max(1, Math.Min(inWidth, 4096));
-			int h = Math.Max(1, Math.Min(inHeight, 4096));
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-			byte[] ihdr = new byte[13];
-			WriteInt(ihdr, 0, w);
-			WriteInt(ihdr, 4, h);
-			ihdr[8] = 8;
-			ihdr[9] = 6;
-			WriteChunk(png, "IHDR", ihdr);
-			MemoryStream raw = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Fastest, true))
-			{
-				byte[] row = new byte[1 + w * 4];
-				for (int y = 0; y < h; y++)
-				{
-					z.Write(row, 0, row.Length);
-				}
-			}
-			WriteChunk(png, "IDAT", raw.ToArray());
-			WriteChunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
 		internal static bool ReadSize(byte[] data, out int outWidth, out int outHeight)
 		{
 			outWidth = 0;
@@ -284,49 +224,6 @@ namespace UnityEngine
 				}
 			}
 			return false;
-		}
-
-		private static void WriteInt(byte[] inBuffer, int inOffset, int inValue)
-		{
-			inBuffer[inOffset] = (byte)(inValue >> 24);
-			inBuffer[inOffset + 1] = (byte)(inValue >> 16);
-			inBuffer[inOffset + 2] = (byte)(inValue >> 8);
-			inBuffer[inOffset + 3] = (byte)inValue;
-		}
-
-		private static void WriteChunk(Stream inStream, string inType, byte[] inData)
-		{
-			byte[] header = new byte[8];
-			WriteInt(header, 0, inData.Length);
-			for (int i = 0; i < 4; i++)
-			{
-				header[4 + i] = (byte)inType[i];
-			}
-			inStream.Write(header, 0, 8);
-			inStream.Write(inData, 0, inData.Length);
-			uint crc = 0xFFFFFFFF;
-			for (int i = 4; i < 8; i++)
-			{
-				crc = Crc(crc, header[i]);
-			}
-			foreach (byte v in inData)
-			{
-				crc = Crc(crc, v);
-			}
-			crc ^= 0xFFFFFFFF;
-			byte[] tail = new byte[4];
-			WriteInt(tail, 0, (int)crc);
-			inStream.Write(tail, 0, 4);
-		}
-
-		private static uint Crc(uint inCrc, byte inByte)
-		{
-			inCrc ^= inByte;
-			for (int k = 0; k < 8; k++)
-			{
-				inCrc = (inCrc & 1) != 0 ? 0xEDB88320 ^ (inCrc >> 1) : inCrc >> 1;
-			}
-			return inCrc;
 		}
 	}
 }

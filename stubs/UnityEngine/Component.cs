@@ -12,7 +12,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool _enableCalled;
 		[NonSerialized] internal bool _started;
 		[NonSerialized] internal bool _batched;
-		[NonSerialized] internal int _order;
 
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject._transform; } }
@@ -31,13 +30,10 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 
 		// Enabled state as seen by the engine (only Behaviours and Renderers can be disabled).
 		internal virtual bool IsEnabledFlag { get { return true; } }
@@ -74,11 +70,6 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(IEnumerator routine)
-		{
-			EngineCore.StopCoroutine(this, routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
 		{
 			EngineCore.StopCoroutine(this, routine);
 		}

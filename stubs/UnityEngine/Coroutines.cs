@@ -39,13 +39,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return _isDone; } }
 		public float progress { get { return _isDone ? 1f : _progress; } }
-		public int priority { get; set; }
-
-		public bool allowSceneActivation
-		{
-			get { return _allowSceneActivation; }
-			set { _allowSceneActivation = value; }
-		}
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -225,14 +218,6 @@ namespace UnityEngine
 				{
 					Stop(co);
 				}
-			}
-		}
-
-		internal static void StopCoroutine(MonoBehaviour inOwner, Coroutine inRoutine)
-		{
-			if (inRoutine != null && inRoutine._owner == (object)inOwner)
-			{
-				Stop(inRoutine);
 			}
 		}
 

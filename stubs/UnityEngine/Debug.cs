@@ -17,16 +17,9 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return false; } }
 
 		public static void Log(object message) { EngineHost.WriteLog(LogType.Log, ToText(message)); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { EngineHost.WriteLog(LogType.Warning, ToText(message)); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { EngineHost.WriteLog(LogType.Error, ToText(message)); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { EngineHost.WriteLog(LogType.Exception, exception == null ? "null" : exception.ToString()); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
 		private static string ToText(object message)
 		{

@@ -14,16 +14,6 @@ namespace UnityEngine
 		private static readonly Dictionary<Type, FieldInfo[]> _serializedFieldCache = new Dictionary<Type, FieldInfo[]>();
 		private const int kMaxFillDepth = 4;
 
-		private static void ResetPrefabs()
-		{
-			foreach (GameObject p in Prefabs)
-			{
-				p._destroyed = true;
-			}
-			Prefabs.Clear();
-			_blankAssets.Clear();
-		}
-
 		// ---- prefabs and blank assets ----
 
 		internal static GameObject MakePrefab(string inName, Action<GameObject> inBuild)

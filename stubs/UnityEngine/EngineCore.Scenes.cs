@@ -60,11 +60,6 @@ namespace UnityEngine
 			return s;
 		}
 
-		internal static List<SceneData> LoadedScenes()
-		{
-			return _scenes.FindAll(s => s.Loaded);
-		}
-
 		internal static SceneData FindLoadedScene(string inName)
 		{
 			foreach (SceneData s in _scenes)
@@ -190,16 +185,6 @@ namespace UnityEngine
 				LoadSceneNow(p.Name, p.Mode);
 				p.Operation._isDone = true;
 			}
-		}
-
-		private static void ResetScenes()
-		{
-			_scenes.Clear();
-			_pendingLoads.Clear();
-			SceneBuilders.Clear();
-			_activeScene = null;
-			_dontDestroyScene = null;
-			BuildingScene = null;
 		}
 	}
 }

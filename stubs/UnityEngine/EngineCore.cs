@@ -17,14 +17,12 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> Objects = new List<GameObject>();
 		internal static readonly List<Component> Live = new List<Component>();
-		private static int _order;
 		private static int _prefabBuilding;
 		private static readonly List<List<Component>> _batches = new List<List<Component>>();
 		private static readonly List<Object> _destroyQueue = new List<Object>();
 		private static readonly List<KeyValuePair<Object, float>> _delayedDestroys = new List<KeyValuePair<Object, float>>();
 		private static readonly Dictionary<ValueTuple<Type, string, Type>, MethodInfo> _methodCache = new Dictionary<ValueTuple<Type, string, Type>, MethodInfo>();
 		private static bool _needsCompaction;
-		internal static bool InFrame;
 
 		private const BindingFlags kInstanceAll = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -32,7 +30,6 @@ namespace UnityEngine
 
 		internal static void OnGameObjectCreated(GameObject go)
 		{
-			go._order = ++_order;
 			if (_prefabBuilding > 0)
 			{
 				go._isPrefab = true;
@@ -84,7 +81,6 @@ namespace UnityEngine
 		internal static void AttachComponent(GameObject go, Component c)
 		{
 			c._gameObject = go;
-			c._order = ++_order;
 			go._components.Add(c);
 			if (go._isPrefab)
 			{
@@ -349,47 +345,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Calls every method named inName on the object's components (as Unity's SendMessage), with the argument if the method takes one.
-		internal static void SendMessageToObject(GameObject go, string inName, object inArg)
-		{
-			foreach (Component c in go._components.ToArray())
-			{
-				if (c._destroyed || !(c is MonoBehaviour))
-				{
-					continue;
-				}
-				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				{
-					MethodInfo chosen = null;
-					object[] args = null;
-					foreach (MethodInfo m in t.GetMethods(kInstanceAll))
-					{
-						if (m.Name != inName)
-						{
-							continue;
-						}
-						ParameterInfo[] ps = m.GetParameters();
-						if (ps.Length == 0)
-						{
-							chosen = m;
-							args = null;
-						}
-						else if (ps.Length == 1 && inArg != null && ps[0].ParameterType.IsInstanceOfType(inArg))
-						{
-							chosen = m;
-							args = new object[] { inArg };
-							break;
-						}
-					}
-					if (chosen != null)
-					{
-						InvokeSafe(chosen, c, args);
-						break;
-					}
-				}
-			}
-		}
-
 		// ---- destroy ----
 
 		internal static void Destroy(Object obj, float t)
@@ -577,36 +532,28 @@ namespace UnityEngine
 
 		internal static void RunFrame()
 		{
-			InFrame = true;
-			try
+			Time.BeginFrame();
+			Input.BeginFrame();
+			RunStarts();
+			foreach (Component c in Live.ToArray())
 			{
-				Time.BeginFrame();
-				Input.BeginFrame();
-				RunStarts();
-				foreach (Component c in Live.ToArray())
+				if (c._started && c._enableCalled && !c._destroyed)
 				{
-					if (c._started && c._enableCalled && !c._destroyed)
-					{
-						SendMessage(c, "Update");
-					}
+					SendMessage(c, "Update");
 				}
-				RunCoroutines(false);
-				Animation.AdvanceAll();
-				foreach (Component c in Live.ToArray())
-				{
-					if (c._started && c._enableCalled && !c._destroyed)
-					{
-						SendMessage(c, "LateUpdate");
-					}
-				}
-				RunCoroutines(true);
-				ProcessDestroys();
-				ProcessSceneLoads();
 			}
-			finally
+			RunCoroutines(false);
+			Animation.AdvanceAll();
+			foreach (Component c in Live.ToArray())
 			{
-				InFrame = false;
+				if (c._started && c._enableCalled && !c._destroyed)
+				{
+					SendMessage(c, "LateUpdate");
+				}
 			}
+			RunCoroutines(true);
+			ProcessDestroys();
+			ProcessSceneLoads();
 		}
 
 		private static void RunStarts()
@@ -647,31 +594,6 @@ namespace UnityEngine
 					SendMessage(c, inName);
 				}
 			}
-		}
-
-		internal static void ResetAll()
-		{
-			foreach (GameObject go in Objects.ToArray())
-			{
-				if (!go._destroyed && go._transform._parent == null)
-				{
-					DestroyGameObject(go);
-				}
-			}
-			foreach (GameObject go in Objects)
-			{
-				go._destroyed = true;
-			}
-			Objects.Clear();
-			Live.Clear();
-			_coroutines.Clear();
-			_destroyQueue.Clear();
-			_delayedDestroys.Clear();
-			_batches.Clear();
-			_prefabBuilding = 0;
-			_needsCompaction = false;
-			ResetScenes();
-			ResetPrefabs();
 		}
 	}
 }

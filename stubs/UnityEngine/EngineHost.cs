@@ -6,7 +6,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
-using UnityEngine.EventSystems;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -45,23 +44,6 @@ namespace UnityEngine
 		{
 			_dataPath = inFolder;
 			PlayerPrefs.Load();
-		}
-
-		public static void SetPlayerPrefsPath(string inFolder)
-		{
-			SetDataPath(inFolder);
-		}
-
-		public static NetworkReachability InternetReachability
-		{
-			get { return Application._reachability; }
-			set { Application._reachability = value; }
-		}
-
-		public static void SetScreenSize(int inWidth, int inHeight)
-		{
-			Screen._width = inWidth;
-			Screen._height = inHeight;
 		}
 
 		// ---- scenes, prefabs, bundles ----
@@ -161,28 +143,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Destroys every object, scene and registration; PlayerPrefs are reloaded from their file and time restarts.
-		public static void Reset()
-		{
-			EngineCore.ResetAll();
-			EventSystem.Restart();
-			_bundleAssets.Clear();
-			Time.Restart();
-			Input.Restart();
-			Application.Restart();
-			Screen._width = 720;
-			Screen._height = 1280;
-			Social._localUser.SignOut();
-			QuitRequested = false;
-			LastOpenedURL = null;
-			FrameRate = 60;
-			lock (_logLock)
-			{
-				_logLines.Clear();
-			}
-			PlayerPrefs.Load();
-		}
-
 		// ---- application messages ----
 
 		public static void SendApplicationPause(bool inPaused)
@@ -197,11 +157,6 @@ namespace UnityEngine
 
 		// ---- input ----
 
-		public static void SetTouches(params Touch[] inTouches)
-		{
-			Input._touches = inTouches ?? new Touch[0];
-		}
-
 		public static void SetMouse(Vector3 inPosition, bool inButtonDown)
 		{
 			Input._mousePosition = inPosition;
@@ -210,7 +165,7 @@ namespace UnityEngine
 
 		// ---- persistent listeners ----
 
-		// A call as a scene or prefab file holds it (an Inspector-wired listener): it survives RemoveAllListeners, and Instantiate copies it, retargeted to the copy.
+		// A call as a scene or prefab file holds it (an Inspector-wired listener): RemoveListener leaves it, and Instantiate copies it, retargeted to the copy.
 		public static void AddPersistentListener(UnityEngine.Events.UnityEvent inEvent, UnityEngine.Events.UnityAction inCall)
 		{
 			inEvent._persistent.Add(inCall);

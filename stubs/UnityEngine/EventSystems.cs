@@ -55,65 +55,26 @@ namespace UnityEngine.EventSystems
 		{
 			return isActiveAndEnabled;
 		}
-
-		public bool IsDestroyed()
-		{
-			return this == null;
-		}
 	}
 
 	public abstract class AbstractEventData
 	{
-		protected bool m_Used;
-
-		public virtual void Use() { m_Used = true; }
-		public virtual void Reset() { m_Used = false; }
-		public virtual bool used { get { return m_Used; } }
 	}
 
 	public class BaseEventData : AbstractEventData
 	{
-		private readonly EventSystem m_EventSystem;
-
 		public BaseEventData(EventSystem eventSystem)
 		{
-			m_EventSystem = eventSystem;
-		}
-
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set
-			{
-				if (m_EventSystem != null)
-				{
-					m_EventSystem.SetSelectedGameObject(value);
-				}
-			}
 		}
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton
-		{
-			Left,
-			Right,
-			Middle
-		}
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
 		{
 		}
 
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public int pointerId { get; set; }
-		public int clickCount { get; set; }
-		public InputButton button { get; set; }
-		public GameObject pointerPress { get; set; }
-		public bool dragging { get; set; }
 	}
 
 	public struct RaycastResult
@@ -147,11 +108,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public GameObject currentSelectedGameObject { get { return _selected; } }
-
-		public void SetSelectedGameObject(GameObject selected)
-		{
-			_selected = selected;
-		}
 
 		protected override void OnEnable()
 		{
@@ -224,12 +180,6 @@ namespace UnityEngine.EventSystems
 				path.Insert(0, x.GetSiblingIndex());
 			}
 			return path;
-		}
-
-		internal static void Restart()
-		{
-			_systems.Clear();
-			_current = null;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with run-time listeners (AddListener/RemoveListener/RemoveAllListeners/Invoke) and the persistent ones a scene or prefab holds (EngineHost.AddPersistentListener).
+// Stands in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with run-time listeners (AddListener/RemoveListener/Invoke) and the persistent ones a scene or prefab holds (EngineHost.AddPersistentListener).
 using System;
 using System.Collections.Generic;
 
@@ -11,13 +11,8 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		[NonSerialized] internal readonly List<Delegate> _listeners = new List<Delegate>();
-		// the calls a scene or prefab file holds (persistent listeners): run before the run-time ones, kept by RemoveAllListeners, copied by Instantiate
+		// the calls a scene or prefab file holds (persistent listeners): run before the run-time ones, left by RemoveListener, copied by Instantiate
 		[NonSerialized] internal readonly List<Delegate> _persistent = new List<Delegate>();
-
-		public void RemoveAllListeners()
-		{
-			_listeners.Clear();
-		}
 
 		internal void Add(Delegate inCall)
 		{
@@ -63,7 +58,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 
 		public void Invoke(T0 arg0)
 		{

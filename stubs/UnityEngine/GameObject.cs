@@ -12,7 +12,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool _activeSelf = true;
 		[NonSerialized] internal bool _isPrefab;
 		[NonSerialized] internal SceneData _scene;
-		[NonSerialized] internal int _order;
 		[NonSerialized] internal int _layer;
 		[NonSerialized] internal string _tag = "Untagged";
 
@@ -29,18 +28,9 @@ namespace UnityEngine
 			EngineCore.OnGameObjectCreated(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		public Transform transform { get { return _transform; } }
 		public GameObject gameObject { get { return this; } }
 		public int layer { get { return _layer; } set { _layer = value; } }
-		public string tag { get { return _tag; } set { _tag = value; } }
 		public bool activeSelf { get { return _activeSelf; } }
 
 		public bool activeInHierarchy
@@ -112,19 +102,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> result = new List<T>();
-			foreach (Component c in _components)
-			{
-				if (c is T && !c._destroyed)
-				{
-					result.Add((T)(object)c);
-				}
-			}
-			return result.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return GetComponentInChildren<T>(false);
@@ -147,23 +124,6 @@ namespace UnityEngine
 			List<T> found = new List<T>();
 			CollectInChildren(_transform, includeInactive, found, false);
 			return found.ToArray();
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = _transform; t != null; t = t._parent)
-			{
-				if (!t._gameObject.activeInHierarchy)
-				{
-					continue;
-				}
-				T c = t._gameObject.GetComponent<T>();
-				if (c != null)
-				{
-					return c;
-				}
-			}
-			return default(T);
 		}
 
 		private static bool CollectInChildren<T>(Transform inTransform, bool inIncludeInactive, List<T> outFound, bool inFirstOnly)

@@ -1,4 +1,4 @@
-// Stands in for Unity's UnityEngine.Input: touches and mouse are set from outside (EngineHost.SetTouches / SetMouse), nothing is read from a device.
+// Stands in for Unity's UnityEngine.Input: the mouse and keys are set from outside (EngineHost.SetMouse / PressKey), there are no touches, nothing is read from a device.
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -12,11 +12,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public enum KeyCode
@@ -32,7 +28,6 @@ namespace UnityEngine
 		internal static bool _mouseHeld;
 		private static bool _mouseHeldLastFrame;
 		private static bool _mouseDown;
-		private static bool _mouseUp;
 		internal static readonly System.Collections.Generic.HashSet<KeyCode> _keysPending = new System.Collections.Generic.HashSet<KeyCode>();
 		private static readonly System.Collections.Generic.HashSet<KeyCode> _keysDown = new System.Collections.Generic.HashSet<KeyCode>();
 
@@ -40,11 +35,6 @@ namespace UnityEngine
 		public static int touchCount { get { return _touches.Length; } }
 		public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
 		public static Vector3 mousePosition { get { return _mousePosition; } }
-
-		public static Touch GetTouch(int index)
-		{
-			return _touches[index];
-		}
 
 		public static bool GetMouseButton(int button)
 		{
@@ -56,11 +46,6 @@ namespace UnityEngine
 			return button == 0 && _mouseDown;
 		}
 
-		public static bool GetMouseButtonUp(int button)
-		{
-			return button == 0 && _mouseUp;
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return _keysDown.Contains(key);
@@ -69,24 +54,10 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			_mouseDown = _mouseHeld && !_mouseHeldLastFrame;
-			_mouseUp = !_mouseHeld && _mouseHeldLastFrame;
 			_mouseHeldLastFrame = _mouseHeld;
 			_keysDown.Clear();
 			_keysDown.UnionWith(_keysPending);
 			_keysPending.Clear();
-		}
-
-		internal static void Restart()
-		{
-			_touches = new Touch[0];
-			_mousePosition = Vector3.zero;
-			_mouseHeld = false;
-			_mouseHeldLastFrame = false;
-			_mouseDown = false;
-			_mouseUp = false;
-			_keysDown.Clear();
-			_keysPending.Clear();
-			multiTouchEnabled = true;
 		}
 	}
 }

@@ -24,8 +24,6 @@ namespace UnityEngine
 		internal virtual string GetObjectName() { return _name ?? ""; }
 		internal virtual void SetObjectName(string inName) { _name = inName; }
 
-		public int GetInstanceID() { return _instanceId; }
-
 		public override int GetHashCode() { return _instanceId; }
 
 		public override bool Equals(object other)
@@ -75,11 +73,6 @@ namespace UnityEngine
 			EngineCore.Destroy(obj, 0f);
 		}
 
-		public static void Destroy(Object obj, float t)
-		{
-			EngineCore.Destroy(obj, t);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			EngineCore.DontDestroyOnLoad(target);
@@ -90,29 +83,9 @@ namespace UnityEngine
 			return (T)EngineCore.FindObjectOfType(typeof(T));
 		}
 
-		public static Object FindObjectOfType(Type type)
-		{
-			return EngineCore.FindObjectOfType(type);
-		}
-
-		public static Object Instantiate(Object original)
-		{
-			return EngineCore.Instantiate(original, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return EngineCore.Instantiate(original, parent);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)EngineCore.Instantiate(original, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)EngineCore.Instantiate(original, parent);
 		}
 
 		// Assets (not GameObjects/components) are cloned as a copy of their fields.

@@ -7,11 +7,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string error) : base(error) { }
-	}
-
 	public class PlayerPrefs
 	{
 		private sealed class Entry
@@ -78,7 +73,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, "f", value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
@@ -86,13 +80,6 @@ namespace UnityEngine
 		{
 			string v = Get(key, "i");
 			return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
-		}
-
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			string v = Get(key, "f");
-			return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
 		}
 
 		public static string GetString(string key) { return GetString(key, ""); }
@@ -109,12 +96,6 @@ namespace UnityEngine
 			{
 				Save();
 			}
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
 		}
 	}
 }

@@ -6,9 +6,7 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		public float orthographicSize { get; set; } = 5f;
-		public bool orthographic { get; set; } = true;
 		public RenderTexture targetTexture { get; set; }
-		public Color backgroundColor { get; set; }
 
 		public static Camera main
 		{
@@ -50,11 +48,8 @@ namespace UnityEngine
 	{
 		private Material _sharedMaterial;
 		[NonSerialized] private Material _instanceMaterial;
-		private bool _rendererEnabled = true;
 
-		public bool enabled { get { return _rendererEnabled; } set { _rendererEnabled = value; } }
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 
 		public Material material
 		{
@@ -98,8 +93,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
 		internal override Vector3 BoundsSize()
 		{
@@ -123,30 +116,16 @@ namespace UnityEngine
 	public sealed class MeshFilter : Component
 	{
 		public Mesh mesh { get; set; }
-		public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
-	}
-
-	public enum RenderMode
-	{
-		ScreenSpaceOverlay,
-		ScreenSpaceCamera,
-		WorldSpace
 	}
 
 	public sealed class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
-		public Camera worldCamera { get; set; }
-		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
-		public float scaleFactor { get; set; } = 1f;
 	}
 
 	public sealed class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 		public bool ignoreParentGroups { get; set; }
 	}
 
@@ -157,12 +136,9 @@ namespace UnityEngine
 		internal int _maxParticles = 1000;
 		internal MinMaxCurve _startSize = new MinMaxCurve(1f);
 		internal float _shapeRadius = 1f;
-		[NonSerialized] private bool _playing = true;
 
 		public MainModule main { get { return new MainModule(this); } }
 		public ShapeModule shape { get { return new ShapeModule(this); } }
-		public int particleCount { get { return _particleCount; } }
-		public bool isPlaying { get { return _playing; } }
 
 		public int GetParticles(Particle[] particles)
 		{
@@ -176,21 +152,6 @@ namespace UnityEngine
 			_particleCount = Math.Min(Math.Max(0, size), Math.Min(particles.Length, _maxParticles));
 			_particles = new Particle[_particleCount];
 			Array.Copy(particles, _particles, _particleCount);
-		}
-
-		public void Play()
-		{
-			_playing = true;
-		}
-
-		public void Stop()
-		{
-			_playing = false;
-		}
-
-		public void Clear()
-		{
-			_particleCount = 0;
 		}
 
 		public struct MainModule
@@ -237,11 +198,8 @@ namespace UnityEngine
 		public struct Particle
 		{
 			public Vector3 position { get; set; }
-			public Vector3 velocity { get; set; }
 			public Color32 startColor { get; set; }
 			public float startSize { get; set; }
-			public float remainingLifetime { get; set; }
-			public float startLifetime { get; set; }
 		}
 	}
 

@@ -12,11 +12,6 @@ namespace UnityEngine
 			return (T)Load(path, typeof(T));
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			return EngineCore.BlankAsset(path, systemTypeInstance, "res:");
@@ -32,20 +27,6 @@ namespace UnityEngine
 			op._isDone = true;
 			return op;
 		}
-	}
-
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		internal AssetBundle _bundle;
-
-		public AssetBundle assetBundle { get { return _isDone ? _bundle : null; } }
-	}
-
-	public class AssetBundleRequest : AsyncOperation
-	{
-		internal Object _asset;
-
-		public Object asset { get { return _asset; } }
 	}
 
 	public sealed class AssetBundle : Object
@@ -71,14 +52,6 @@ namespace UnityEngine
 			return binary == null || binary.Length == 0 ? null : new AssetBundle(EngineHost.BundleNameOf(binary));
 		}
 
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
-		{
-			AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-			r._bundle = LoadFromMemory(binary);
-			r._isDone = true;
-			return r;
-		}
-
 		public static AssetBundle LoadFromFile(string path)
 		{
 			if (string.IsNullOrEmpty(path))
@@ -87,14 +60,6 @@ namespace UnityEngine
 			}
 			bool shipped = Path.GetFullPath(path).StartsWith(Path.GetFullPath(Application.streamingAssetsPath), StringComparison.Ordinal);
 			return shipped || File.Exists(path) ? FromSource(path) : null;
-		}
-
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-		{
-			AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-			r._bundle = LoadFromFile(path);
-			r._isDone = true;
-			return r;
 		}
 
 		public bool Contains(string name)
@@ -107,11 +72,6 @@ namespace UnityEngine
 			return EngineHost.BundleAssets(name);
 		}
 
-		public Object LoadAsset(string name)
-		{
-			return LoadAsset(name, typeof(Object));
-		}
-
 		public T LoadAsset<T>(string name) where T : Object
 		{
 			return (T)LoadAsset(name, typeof(T));
@@ -122,34 +82,12 @@ namespace UnityEngine
 			return EngineCore.BlankAsset(name, type, "bundle:" + this.name + ":");
 		}
 
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
-		{
-			AssetBundleRequest r = new AssetBundleRequest();
-			r._asset = LoadAsset(name, typeof(T));
-			r._isDone = true;
-			return r;
-		}
-
 		public T[] LoadAllAssets<T>() where T : Object
 		{
 			List<T> result = new List<T>();
 			foreach (string n in GetAllAssetNames())
 			{
 				T asset = LoadAsset<T>(Path.GetFileNameWithoutExtension(n));
-				if (asset != null)
-				{
-					result.Add(asset);
-				}
-			}
-			return result.ToArray();
-		}
-
-		public Object[] LoadAllAssets(Type type)
-		{
-			List<Object> result = new List<Object>();
-			foreach (string n in GetAllAssetNames())
-			{
-				Object asset = LoadAsset(Path.GetFileNameWithoutExtension(n), type);
 				if (asset != null)
 				{
 					result.Add(asset);

@@ -18,15 +18,8 @@ namespace UnityEngine.SceneManagement
 			_data = inData;
 		}
 
-		public string name { get { return _data != null ? _data.Name : null; } }
 		public bool isLoaded { get { return _data != null && _data.Loaded; } }
 		public int handle { get { return _data != null ? _data.Handle : 0; } }
-		public int buildIndex { get { return -1; } }
-
-		public bool IsValid()
-		{
-			return _data != null;
-		}
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -44,21 +37,12 @@ namespace UnityEngine.SceneManagement
 			return roots.ToArray();
 		}
 
-		public static bool operator ==(Scene lhs, Scene rhs) { return lhs._data == rhs._data; }
-		public static bool operator !=(Scene lhs, Scene rhs) { return lhs._data != rhs._data; }
 		public override bool Equals(object other) { return other is Scene && ((Scene)other)._data == _data; }
 		public override int GetHashCode() { return handle; }
 	}
 
 	public class SceneManager
 	{
-		public static int sceneCount { get { return EngineCore.LoadedScenes().Count; } }
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene(EngineCore.EnsureActiveScene());
-		}
-
 		public static bool SetActiveScene(Scene scene)
 		{
 			return EngineCore.SetActiveScene(scene._data);
@@ -67,11 +51,6 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetSceneByName(string name)
 		{
 			return new Scene(EngineCore.FindLoadedScene(name));
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			return new Scene(EngineCore.LoadedScenes()[index]);
 		}
 
 		public static void LoadScene(string sceneName)
@@ -84,11 +63,6 @@ namespace UnityEngine.SceneManagement
 			EngineCore.LoadSceneNow(sceneName, mode);
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			return EngineCore.QueueSceneLoad(sceneName, mode);
@@ -97,11 +71,6 @@ namespace UnityEngine.SceneManagement
 		public static bool UnloadScene(string sceneName)
 		{
 			return EngineCore.UnloadScene(EngineCore.FindLoadedScene(sceneName));
-		}
-
-		public static bool UnloadScene(Scene scene)
-		{
-			return EngineCore.UnloadScene(scene._data);
 		}
 
 		public static void MoveGameObjectToScene(GameObject go, Scene scene)

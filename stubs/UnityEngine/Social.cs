@@ -30,12 +30,6 @@ namespace UnityEngine.SocialPlatforms
 				callback(authenticated);
 			}
 		}
-
-		internal void SignOut()
-		{
-			_signInId = null;
-			authenticated = false;
-		}
 	}
 }
 

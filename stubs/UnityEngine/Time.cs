@@ -21,7 +21,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return (float)_clock.Elapsed.TotalSeconds; } }
 		public static int frameCount { get { return _frameCount; } }
-		public static float timeScale { get { return _timeScale; } set { _timeScale = value < 0f ? 0f : value; } }
 		public static float maximumDeltaTime { get { return _maximumDeltaTime; } set { _maximumDeltaTime = value; } }
 
 		internal static void BeginFrame()
@@ -33,19 +32,6 @@ namespace UnityEngine
 			_deltaTime = Mathf.Min(_unscaledDeltaTime, _maximumDeltaTime) * _timeScale;
 			_time += _deltaTime;
 			_frameCount++;
-		}
-
-		internal static void Restart()
-		{
-			_clock = Stopwatch.StartNew();
-			_time = 0f;
-			_unscaledTime = 0f;
-			_deltaTime = 0f;
-			_unscaledDeltaTime = 0f;
-			_lastFrameReal = 0f;
-			_frameCount = 0;
-			_timeScale = 1f;
-			_maximumDeltaTime = 0.3333333f;
 		}
 	}
 }

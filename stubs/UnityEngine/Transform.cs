@@ -56,12 +56,6 @@ namespace UnityEngine
 			set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
@@ -85,11 +79,6 @@ namespace UnityEngine
 			return new Vector3(SafeDivide(p.x, _localScale.x), SafeDivide(p.y, _localScale.y), SafeDivide(p.z, _localScale.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
 		private static float SafeDivide(float inValue, float inBy)
 		{
 			return inBy == 0f ? 0f : inValue / inBy;
@@ -98,11 +87,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulers)
 		{
 			_localRotation = _localRotation * Quaternion.Euler(eulers);
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle));
 		}
 
 		public void Rotate(Vector3 axis, float angle)
@@ -213,11 +197,6 @@ namespace UnityEngine
 		public void SetAsLastSibling()
 		{
 			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
 		}
 
 		public IEnumerator GetEnumerator()

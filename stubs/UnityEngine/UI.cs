@@ -8,21 +8,7 @@ namespace UnityEngine.UI
 {
 	public class VertexHelper : IDisposable
 	{
-		private int _vertexCount;
-
-		public int currentVertCount { get { return _vertexCount; } }
-
 		public void Clear()
-		{
-			_vertexCount = 0;
-		}
-
-		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
-		{
-			_vertexCount++;
-		}
-
-		public void AddTriangle(int idx0, int idx1, int idx2)
 		{
 		}
 
@@ -102,28 +88,10 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type
-		{
-			Simple,
-			Sliced,
-			Tiled,
-			Filled
-		}
-
-		public enum FillMethod
-		{
-			Horizontal,
-			Vertical,
-			Radial90,
-			Radial180,
-			Radial360
-		}
-
 		private Sprite m_Sprite;
 		private Sprite m_OverrideSprite;
 		private float m_FillAmount = 1f;
@@ -147,11 +115,6 @@ namespace UnityEngine.UI
 			set { m_OverrideSprite = value; }
 		}
 
-		public Type type { get; set; }
-		public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-		public bool fillClockwise { get; set; } = true;
-		public int fillOrigin { get; set; }
-		public bool preserveAspect { get; set; }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 		public override Texture mainTexture { get { return overrideSprite != null ? overrideSprite.texture : null; } }
 
@@ -184,39 +147,13 @@ namespace UnityEngine.UI
 		}
 
 		public int fontSize { get; set; } = 14;
-		public TextAnchor alignment { get; set; }
-		public bool supportRichText { get; set; } = true;
-		public bool resizeTextForBestFit { get; set; }
-		public float lineSpacing { get; set; } = 1f;
-		public virtual float preferredWidth { get { return m_Text.Length * fontSize * 0.5f; } }
-		public virtual float preferredHeight { get { return (m_Text.Split('\n').Length) * fontSize * lineSpacing; } }
 	}
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IEventSystemHandler
 	{
 		private bool m_Interactable = true;
-		private Graphic m_TargetGraphic;
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-
-		public Graphic targetGraphic
-		{
-			get
-			{
-				if (m_TargetGraphic == null)
-				{
-					m_TargetGraphic = GetComponent<Graphic>();
-				}
-				return m_TargetGraphic;
-			}
-			set { m_TargetGraphic = value; }
-		}
-
-		public Image image
-		{
-			get { return targetGraphic as Image; }
-			set { targetGraphic = value; }
-		}
 
 		public virtual bool IsInteractable()
 		{
@@ -244,7 +181,6 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerDown(PointerEventData eventData) { }
 		public virtual void OnPointerUp(PointerEventData eventData) { }
-		public virtual void Select() { }
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -275,8 +211,6 @@ namespace UnityEngine.UI
 	{
 		private readonly List<Toggle> _toggles = new List<Toggle>();
 
-		public bool allowSwitchOff { get; set; }
-
 		internal void Register(Toggle inToggle)
 		{
 			if (!_toggles.Contains(inToggle))
@@ -300,19 +234,6 @@ namespace UnityEngine.UI
 				}
 			}
 		}
-
-		public bool AnyTogglesOn()
-		{
-			return _toggles.Exists(t => t.isOn);
-		}
-
-		public void SetAllTogglesOff()
-		{
-			foreach (Toggle t in _toggles.ToArray())
-			{
-				t.isOn = false;
-			}
-		}
 	}
 
 	public class Toggle : Selectable, IPointerClickHandler
@@ -326,27 +247,6 @@ namespace UnityEngine.UI
 		private ToggleGroup m_Group;
 		public ToggleEvent onValueChanged = new ToggleEvent();
 		public Graphic graphic;
-
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set
-			{
-				if (m_Group != null)
-				{
-					m_Group.Unregister(this);
-				}
-				m_Group = value;
-				if (m_Group != null)
-				{
-					m_Group.Register(this);
-					if (m_IsOn)
-					{
-						m_Group.NotifyToggleOn(this);
-					}
-				}
-			}
-		}
 
 		public bool isOn
 		{
@@ -420,7 +320,6 @@ namespace UnityEngine.UI
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
 		public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
-		public bool isFocused { get; private set; }
 
 		public string text
 		{
@@ -448,20 +347,6 @@ namespace UnityEngine.UI
 				m_OnValueChanged.Invoke(v);
 			}
 		}
-
-		public void ActivateInputField()
-		{
-			isFocused = true;
-		}
-
-		public void DeactivateInputField()
-		{
-			if (isFocused)
-			{
-				isFocused = false;
-				m_OnEndEdit.Invoke(m_Text);
-			}
-		}
 	}
 
 	public class Scrollbar : Selectable
@@ -473,9 +358,6 @@ namespace UnityEngine.UI
 
 		private float m_Value;
 		private ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-		public float size { get; set; } = 0.2f;
-		public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		public float value
 		{
@@ -506,10 +388,6 @@ namespace UnityEngine.UI
 		private SliderEvent m_OnValueChanged = new SliderEvent();
 
 		public bool wholeNumbers { get; set; }
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
-		public float normalizedValue { get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
 
 		public float value
 		{
@@ -533,51 +411,12 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : UIBehaviour
 	{
-		[Serializable]
-		public class ScrollRectEvent : UnityEvent<Vector2>
-		{
-		}
-
 		[SerializeField] private RectTransform m_Content;
-		private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
-		private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		public RectTransform viewport { get; set; }
-		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
-		public bool inertia { get; set; } = true;
-		public float scrollSensitivity { get; set; } = 1f;
 		public Vector2 velocity { get; set; }
 		public Scrollbar verticalScrollbar { get; set; }
-		public Scrollbar horizontalScrollbar { get; set; }
-		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		public Vector2 normalizedPosition
-		{
-			get { return m_NormalizedPosition; }
-			set
-			{
-				if (m_NormalizedPosition == value)
-				{
-					return;
-				}
-				m_NormalizedPosition = value;
-				m_OnValueChanged.Invoke(value);
-			}
-		}
-
-		public float horizontalNormalizedPosition
-		{
-			get { return m_NormalizedPosition.x; }
-			set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-		}
-
-		public float verticalNormalizedPosition
-		{
-			get { return m_NormalizedPosition.y; }
-			set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
-		}
 
 		public void StopMovement()
 		{
@@ -590,10 +429,7 @@ namespace UnityEngine.UI
 		public bool ignoreLayout { get; set; }
 		public float minWidth { get; set; } = -1f;
 		public float minHeight { get; set; } = -1f;
-		public float preferredWidth { get; set; } = -1f;
 		public float preferredHeight { get; set; } = -1f;
-		public float flexibleWidth { get; set; } = -1f;
-		public float flexibleHeight { get; set; } = -1f;
 	}
 
 	public abstract class LayoutGroup : UIBehaviour
@@ -601,37 +437,19 @@ namespace UnityEngine.UI
 		private RectOffset m_Padding = new RectOffset();
 
 		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-		public TextAnchor childAlignment { get; set; }
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		public float spacing { get; set; }
-		public bool childForceExpandWidth { get; set; } = true;
-		public bool childForceExpandHeight { get; set; } = true;
 	}
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
 	}
 
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-	{
-	}
-
 	public class ContentSizeFitter : UIBehaviour
 	{
-		public enum FitMode
-		{
-			Unconstrained,
-			MinSize,
-			PreferredSize
-		}
-
-		public FitMode horizontalFit { get; set; }
-		public FitMode verticalFit { get; set; }
-
-		public virtual void SetLayoutHorizontal() { }
 		public virtual void SetLayoutVertical() { }
 	}
 }

@@ -18,19 +18,9 @@ namespace UnityEngine
 			_headers["Content-Type"] = "application/x-www-form-urlencoded";
 		}
 
-		public void AddField(string fieldName, string value)
-		{
-			AddField(fieldName, value, Encoding.UTF8);
-		}
-
 		public void AddField(string fieldName, string value, Encoding e)
 		{
 			_fields.Add(new KeyValuePair<string, byte[]>(fieldName, e.GetBytes(value ?? "")));
-		}
-
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public Dictionary<string, string> headers { get { return new Dictionary<string, string>(_headers); } }
@@ -62,7 +52,6 @@ namespace UnityEngine
 		private string _error;
 		private Dictionary<string, string> _responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private Texture2D _texture;
-		private AssetBundle _assetBundle;
 
 		public WWW(string url)
 		{
@@ -76,25 +65,11 @@ namespace UnityEngine
 			Start(form.data, form.headers);
 		}
 
-		public WWW(string url, byte[] postData)
-		{
-			_url = url;
-			Start(postData, null);
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-		{
-			_url = url;
-			Start(postData, headers);
-		}
-
 		public string url { get { return _url; } }
 		public bool isDone { get { return _isDone; } }
-		public float progress { get { return _isDone ? 1f : 0f; } }
 		public override bool keepWaiting { get { return !_isDone; } }
 		public string error { get { return _isDone ? _error : null; } }
 		public byte[] bytes { get { return _isDone ? _bytes : new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Dictionary<string, string> responseHeaders { get { return _isDone ? _responseHeaders : new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase); } }
 
@@ -112,25 +87,8 @@ namespace UnityEngine
 			}
 		}
 
-		public AssetBundle assetBundle
-		{
-			get
-			{
-				if (_assetBundle == null && _isDone && _error == null)
-				{
-					_assetBundle = AssetBundle.FromSource(_url);
-				}
-				return _assetBundle;
-			}
-		}
-
 		public void Dispose()
 		{
-		}
-
-		public static string EscapeURL(string s)
-		{
-			return EscapeBytes(Encoding.UTF8.GetBytes(s ?? ""));
 		}
 
 		public static string UnEscapeURL(string s)

@@ -17,7 +17,6 @@ public class AlertClass : MonoBehaviour
 	private Type _alertType;
 	private Text _noteLabel;
 	private Text _textLabel;
-	private Sprite _icon;
 	private readonly List<ButtonSpecifier> _buttons = new List<ButtonSpecifier>();
 	private readonly List<Button> _buttonObjects = new List<Button>();
 	private bool _closed;
@@ -30,7 +29,6 @@ public class AlertClass : MonoBehaviour
 
 		if (inIcon != null)
 		{
-			_icon = inIcon;
 			GameObject iconObject = new GameObject("Icon");
 			iconObject.transform.SetParent(transform, false);
 			iconObject.AddComponent<Image>().sprite = inIcon;
@@ -73,11 +71,6 @@ public class AlertClass : MonoBehaviour
 		_buttonObjects.Add(button);
 	}
 
-	public Type AlertType
-	{
-		get { return _alertType; }
-	}
-
 	public string Text
 	{
 		get { return _textLabel.text; }
@@ -87,11 +80,6 @@ public class AlertClass : MonoBehaviour
 	public string Note
 	{
 		get { return _noteLabel.text; }
-	}
-
-	public Sprite Icon
-	{
-		get { return _icon; }
 	}
 
 	public List<ButtonSpecifier> Buttons

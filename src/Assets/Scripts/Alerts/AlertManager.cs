@@ -22,11 +22,6 @@ public static class AlertManager
 		get { return _waitingForServerAlert != null; }
 	}
 
-	public static AlertWithDistractorClass WaitingForServerAlert
-	{
-		get { return _waitingForServerAlert; }
-	}
-
 	public static AlertClass ShowAlert(string text, string note, AlertClass.Type type, ButtonSpecifier[] buttons = null, Sprite icon = null, bool closeButton = false)
 	{
 		List<ButtonSpecifier> allButtons = new List<ButtonSpecifier>();

@@ -5,14 +5,12 @@ public class ButtonSpecifier
 {
 	private string _text;
 	private UnityAction _callback;
-	private bool _isCancel;
 	private Sprite _sprite;
 
 	public ButtonSpecifier(string inText, UnityAction inCallback = null, bool inIsCancel = false, Sprite sprite = null)
 	{
 		_text = inText;
 		_callback = inCallback;
-		_isCancel = inIsCancel;
 		_sprite = sprite;
 	}
 
@@ -24,11 +22,6 @@ public class ButtonSpecifier
 	public UnityAction Callback
 	{
 		get { return _callback; }
-	}
-
-	public bool IsCancel
-	{
-		get { return _isCancel; }
 	}
 
 	public Sprite Sprite
