@@ -1,5 +1,5 @@
 // Stands in for Unity's UnityEngine.Social and the local user of UnityEngine.SocialPlatforms: no sign-in service is here, so nobody is signed in unless a test calls EngineHost.SignInForTest.
-// What a signed-in user reports (achievement progress, leaderboard scores) and the service's screens the game asks for are kept, for the host and tests to read.
+// The achievement progress a signed-in user reports and the service's screens the game asks for are kept, for the host and tests to read.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -42,15 +42,10 @@ namespace UnityEngine
 		public static ILocalUser localUser { get { return _localUser; } }
 
 		public static readonly Dictionary<string, double> ReportedProgress = new Dictionary<string, double>();
-		public static readonly Dictionary<string, long> ReportedScores = new Dictionary<string, long>();
 		public static string ShownUI;
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
-			if (_localUser.authenticated)
-			{
-				ReportedScores[board] = score;
-			}
 			if (callback != null)
 			{
 				callback(_localUser.authenticated);
