@@ -1338,17 +1338,20 @@ public class GameDataClass
 
         JSONNode itemData = GameClass.Obj.GetItemDataPearls();
 
-        for (int iItem = 0; iItem < itemData.Count; iItem++)
+        for (int iItem = 0; iItem < itemData.Count && !specialOffersExist; iItem++)
         {
-            JSONNode item = itemData[iItem];
-            if (GameShopClass.IsSpecialOfferItem(item))
+            for (int iOffer = 0; iOffer < itemData[iItem].Count; iOffer++)
             {
-                Boolean productAvailable = GameShopClass.CheckSpecialOfferProductValid(item);
-
-                if ( productAvailable )
+                JSONNode item = itemData[iItem][iOffer];
+                if (GameShopClass.IsSpecialOfferItem(item))
                 {
-                    specialOffersExist = true;
-                    break;
+                    Boolean productAvailable = GameShopClass.CheckSpecialOfferProductValid(item);
+
+                    if ( productAvailable )
+                    {
+                        specialOffersExist = true;
+                        break;
+                    }
                 }
             }
         }
