@@ -32,7 +32,7 @@ public static class Program
 		{
 			EngineHost.RunFor(0.1f);
 			string label;
-			if (presses.TryPeek(out label) && PressAlertButton(label))
+			if (presses.TryPeek(out label) && (label.Length == 0 || PressAlertButton(label) || AnyAlertWithButtonsShowing()))
 			{
 				presses.TryDequeue(out label);
 			}
@@ -53,6 +53,17 @@ public static class Program
 				Console.WriteLine("host: pressed " + inLabel);
 				return true;
 			}
+		}
+		return false;
+	}
+
+	// a waiting-for-server alert has no buttons: a line typed ahead waits through it for the alert it answers
+	private static bool AnyAlertWithButtonsShowing()
+	{
+		for (int i = 0; i < AlertManager.CurrentAlerts.Count; i++)
+		{
+			AlertClass alert = AlertManager.CurrentAlerts[i];
+			if (alert != null && !alert.Closed && alert.Buttons.Count > 0) return true;
 		}
 		return false;
 	}
