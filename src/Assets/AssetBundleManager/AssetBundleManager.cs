@@ -110,6 +110,13 @@ namespace AssetBundles
 				return;
 			}
 			_bundles[bundleName].Unload(inUnloadAllLoadedObjects);
+			if (inUnloadAllLoadedObjects && _spriteDictionaryBundleName != null && FindBundleName(_spriteDictionaryBundleName) == bundleName)
+			{
+				_spriteDictionary.Clear();
+				_spritesToAdd = null;
+				_spriteDictionaryBundleName = null;
+				FinishedBuildingSpriteDictionary = false;
+			}
 			_bundles.Remove(bundleName);
 			List<string> cachedKeys = new List<string>(_assetCache.Keys);
 			foreach (string key in cachedKeys)
