@@ -164,7 +164,7 @@ namespace Zenfish.MiniGame
 						_activeAccelerator.Setup (positionX, _easyScrollRect.x, _scrollrect.velocity.x, ACCELERATION, 0);
 						float diff1 = _activeAccelerator.TimeFromSetupToDestination;
 
-						if( destinationX >= 0 && destinationX <= _scrollWidth ){
+						if( destinationX <= 0 && destinationX >= -_scrollWidth ){
 
 							_activeAccelerator.Setup (destinationX, _easyScrollRect.x, _scrollrect.velocity.x, ACCELERATION, 0);
 							float diff2 = _activeAccelerator.TimeFromSetupToDestination;
