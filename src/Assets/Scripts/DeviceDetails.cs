@@ -337,7 +337,7 @@ public class DeviceDetailsClass
         _internalWidth = (int)(height * AspectRatio);
         _internalHeight = (int)height;
 
-        _scaleFactor = _height/_internalHeight; //Can call Resize() and tweak width to maintain _scaleFactor at whole numbers
+        _scaleFactor = Mathf.Max(1, _height/_internalHeight); //Can call Resize() and tweak width to maintain _scaleFactor at whole numbers
     }
 
     public bool IsTouch
@@ -516,7 +516,7 @@ public class DeviceDetailsClass
     {
         string deviceString = SystemInfo.deviceModel;
 
-        if (deviceString.Contains("iPhone1") || deviceString.Contains("iPhone2") || deviceString.Contains("iPod1") || deviceString.Contains("iPod2") || deviceString.Contains("iPod2"))
+        if (deviceString.Contains("iPhone1,") || deviceString.Contains("iPhone2,") || deviceString.Contains("iPod1") || deviceString.Contains("iPod2") || deviceString.Contains("iPod2"))
         {
             return DEVICE_IPHONE3;
         }
@@ -544,7 +544,7 @@ public class DeviceDetailsClass
         {
             return DEVICE_IPHONE6S;
         }
-        if (deviceString.Contains("iPad1"))
+        if (deviceString.Contains("iPad1,"))
         {
             return DEVICE_IPAD1;
         }
