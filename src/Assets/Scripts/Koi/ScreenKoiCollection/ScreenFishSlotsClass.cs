@@ -9,7 +9,7 @@ using lib.locale;
 public class ScreenFishSlotsClass : ScreenPanelListClass
 {
 	private int _currentAddingIndex = 0;
-	private int _firstEmptySlot = 0;
+	private int _firstEmptySlot = -1;
 
 	public override void SetActive(bool inActive)
 	{
@@ -18,7 +18,7 @@ public class ScreenFishSlotsClass : ScreenPanelListClass
 		if (inActive)
 		{
 			_currentAddingIndex = 0;
-			_firstEmptySlot = 0;
+			_firstEmptySlot = -1;
 			_nextAddListItemIndex = 0;
 
 			if (GameClass.Obj.ServerPhp.WaitingForGuaranteedMessageResponse)
@@ -35,15 +35,15 @@ public class ScreenFishSlotsClass : ScreenPanelListClass
 		base.Initialise();
 	}
 
-	/// This function inserts the new fish at the _firstEmptySlot index and resets the _firstEmptySlot to 0.  
+	/// This function inserts the new fish at the _firstEmptySlot index and resets the _firstEmptySlot to -1.  
 	public void RefreshAfterNewFishAdded()
 	{
 		StopListCoroutine();
 
-		if (_firstEmptySlot != 0)
+		if (_firstEmptySlot != -1)
 		{
 			_currentAddingIndex = _firstEmptySlot;
-			_firstEmptySlot = 0;
+			_firstEmptySlot = -1;
 		}
 		else
 		{
@@ -80,7 +80,7 @@ public class ScreenFishSlotsClass : ScreenPanelListClass
 				{
 					fishData = new ListItemDataFishSlotClass(null);
 					// Only logs the first empty slot index
-					if(_firstEmptySlot == 0)
+					if(_firstEmptySlot == -1)
 					{
 						_firstEmptySlot = _nextAddListItemIndex;
                     }
@@ -151,6 +151,10 @@ public class ScreenFishSlotsClass : ScreenPanelListClass
 			AlertManager.ShowAlertOk(Loc.T("You now have an additional free slot in your Koi List.", "IDS_NEW_SLOT_MESSAGE"   ), null, AlertClass.Type.ALERT_SUCCESS);
 
 			int refreshIndex = _nextAddListItemIndex - 1;
+			if (_firstEmptySlot == -1)
+			{
+				_firstEmptySlot = refreshIndex;
+			}
 			ListCollection.ReplaceData(refreshIndex, new ListItemDataFishSlotClass(null));
 			MakeOrRefreshListItem(new ListItemDataFishSlotClass(null, false), true);
 			_nextAddListItemIndex++;
