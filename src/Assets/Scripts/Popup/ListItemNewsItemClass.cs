@@ -31,6 +31,7 @@ public class ListItemNewsItemClass : ListItemBaseClass
     private float _initHeight;
     private ImageLoadedState _urlImageState;
     private string _imageURL;
+    private URLLoader _imageLoader;
 
     /// <summary>
     /// This static regular expression probes the url for a match to our standard forum news post content
@@ -88,6 +89,7 @@ public class ListItemNewsItemClass : ListItemBaseClass
         }
         else
         {
+            _imageLoader = null;
             _newsHeadingLabel.text = null;
             _newsBannerImageLoader.sprite = null;
             _newsDateLabel.text = null;
@@ -110,6 +112,7 @@ public class ListItemNewsItemClass : ListItemBaseClass
     /// <param name="inNewsMatch">The matches from the news/blog post RegExp pattern</param>
     private IEnumerator SetNewsAndImage(Match inNewsMatch)
     {
+        _imageLoader = null;
         _initHeight = _newsHeadingLabel.GetComponent<LayoutElement>().minHeight;
         _initHeight += _newsDateLabel.GetComponent<LayoutElement>().minHeight;
         _initHeight += _newsGlowline.GetComponent<LayoutElement>().minHeight;
@@ -132,6 +135,7 @@ public class ListItemNewsItemClass : ListItemBaseClass
     {
         _urlImageState = ImageLoadedState.Loading;
         URLLoader loader = URLLoader.Make();
+        _imageLoader = loader;
         loader.LoadSucceededEvent += ImageLoadedHandler;
         loader.LoadFailedEvent += (object sender, EventArgs e) =>
         {
@@ -148,6 +152,10 @@ public class ListItemNewsItemClass : ListItemBaseClass
     private void ImageLoadedHandler(object sender, EventArgs e)
     {
         URLLoader loader = sender as URLLoader;
+        if (loader == null || loader != _imageLoader)
+        {
+            return;
+        }
         //Check to ensure that the returned source is still valid and mesh the image source to this Image
         if (loader != null && loader.www != null)
         {
