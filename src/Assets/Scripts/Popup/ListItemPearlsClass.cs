@@ -166,7 +166,9 @@ public class ListItemPearlsClass : ListItemBaseClass
                     _isVideoItem = true;
                 }
                 _videoButtonShouldBeActive = AdsManager.Obj.RewardVideoAvailable();
+                AdsManager.Obj.OnVideoLoaded -= ActivateRewardVideoButton;
                 AdsManager.Obj.OnVideoLoaded += ActivateRewardVideoButton;
+                AdsManager.Obj.OnVideoOpening -= DeactivateRewardVideoButton;
                 AdsManager.Obj.OnVideoOpening += DeactivateRewardVideoButton;
                 VideoStatus statusToSet;
                 if (_videoButtonShouldBeActive)
@@ -322,8 +324,9 @@ public class ListItemPearlsClass : ListItemBaseClass
         //400 Pearls (add discount example)
         //(350 pearls + 50 trial pearls)
         string[] descriptionSeparated = _productDescription.Split(new char[] { '(' });
-        descriptionSeparated[1] = "(" + descriptionSeparated[1];
-        SetShortDescription(descriptionSeparated[1], descriptionSeparated[0]);
+        if (descriptionSeparated.Length > 1)
+            descriptionSeparated[1] = "(" + descriptionSeparated[1];
+        SetShortDescription(descriptionSeparated.Length > 1 ? descriptionSeparated[1] : string.Empty, descriptionSeparated[0]);
     }
 
     public void SetLongPriceAndDescription(string inString, string inDescriptionString)
@@ -336,8 +339,9 @@ public class ListItemPearlsClass : ListItemBaseClass
         //400 Pearls (add discount example)
         //(350 pearls + 50 trial pearls)
         string[] descriptionSeparated = _productDescription.Split(new char[] { '(' });
-        descriptionSeparated[1] = "(" + descriptionSeparated[1];
-        SetLongDescription(descriptionSeparated[1], descriptionSeparated[0]);
+        if (descriptionSeparated.Length > 1)
+            descriptionSeparated[1] = "(" + descriptionSeparated[1];
+        SetLongDescription(descriptionSeparated.Length > 1 ? descriptionSeparated[1] : string.Empty, descriptionSeparated[0]);
     }
 
     public void SetShortDescription(string inStringDescription, string inStringTitle)
@@ -500,5 +504,15 @@ public class ListItemPearlsClass : ListItemBaseClass
     public void RefreshItemPanel()
     {
         _listControl.CheckAllProducts();
+    }
+
+    private void OnDestroy()
+    {
+        if (_isVideoItem && AdsManager.Obj != null)
+        {
+            AdsManager.Obj.OnVideoLoaded -= ActivateRewardVideoButton;
+            AdsManager.Obj.OnVideoOpening -= DeactivateRewardVideoButton;
+            AdsManager.Obj.OnVideoFailedToLoad -= RewardVideoFailedToLoadHandler;
+        }
     }
 }
