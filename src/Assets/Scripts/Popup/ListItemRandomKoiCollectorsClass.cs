@@ -49,6 +49,7 @@ public class ListItemRandomKoiCollectorsClass : ListItemRandomKoiBaseClass
     //Method to see if this collector's koi is available for purchase or not
     private void CheckIfUnlocked()
     {
+        _isUnlocked = false;
         ListItemDataShopItemClass data = (ListItemDataShopItemClass)Data;
 
         uint[] fishCollection = GameClass.Obj.GameData.FishCollection;
