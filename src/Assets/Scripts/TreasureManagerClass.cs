@@ -96,7 +96,12 @@ public class TreasureManagerClass
 				}
 			}
 			
-			_treasureData = _unclaimedTreasure;
+			if (_treasure != null) {
+				_treasureData = _unclaimedTreasure;
+			} else {
+				_treasureBearingFlower.Item = string.Empty;
+				_treasureBearingFlower = null;
+			}
 			_unclaimedTreasure = null;
 
 			if (!GameClass.Obj.UsingLiveServer) {
