@@ -744,7 +744,7 @@ public class ServerInterfaceClass
 
 	private void SendSupportMessage_CompleteHandler(object o, EventArgs e)
 	{
-		Common_CompleteHandler(null, (URLLoader)o);
+		Common_CompleteHandler("SendSupportMessage", (URLLoader)o);
 	}
 
 	private void GetSupportHistory_CompleteHandler(object o, EventArgs e)
