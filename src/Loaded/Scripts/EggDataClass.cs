@@ -74,7 +74,7 @@ public class EggDataClass
 				float parent2PatternIncubationHours = 0.08f;
 
 				SimpleJSON.JSONArray patternIncubationHoursArray = GameClass.Obj.PondData["patternIncubationHours"].AsArray;
-				float[] cachedPatternIncubationHoursArray = new float[100];
+				float[] cachedPatternIncubationHoursArray = new float[patternIncubationHoursArray.Count];
 				for(int i = 0; i < cachedPatternIncubationHoursArray.Length; i++)
 				{
 					cachedPatternIncubationHoursArray[i] = patternIncubationHoursArray[i].AsFloat;
