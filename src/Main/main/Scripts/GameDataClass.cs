@@ -975,7 +975,7 @@ public class GameDataClass
                 }
             }
 
-            inNewlyUnlockedAchievements >>= 1;
+            inNewlyUnlockedAchievements = (Int32)( unchecked( (UInt32)inNewlyUnlockedAchievements ) >> 1 );
             ++currentAchievementIndex;
         }
     }
