@@ -4,7 +4,7 @@ using lib.utils;
 public class PreyAngelClass : PreyBaseClass
 {
 	protected static float[] SpeedCurvePosition = new float[] { 0f, .2f, .35f, 1f };
-	protected static float[] SpeedCurveValues = null;
+	protected float[] SpeedCurveValues = null;
 
 	public override void Initialise(PondClass inPond, int inType, SimpleJSON.JSONNode inData)
 	{
@@ -23,14 +23,12 @@ public class PreyAngelClass : PreyBaseClass
 	protected override void RunTimeReset()
 	{
 		base.RunTimeReset();
-		if (SpeedCurveValues == null) {
-			SpeedCurveValues = new float[] { 
-				_attributes.speed_normal,
-				0.2f*_attributes.speed_normal, 
-				_attributes.speed_fastest, 
-				_attributes.speed_normal 
-			};
-		}
+		SpeedCurveValues = new float[] { 
+			_attributes.speed_normal,
+			0.2f*_attributes.speed_normal, 
+			_attributes.speed_fastest, 
+			_attributes.speed_normal 
+		};
 
 		InitialBehavior(2f * Mathf.PI);
 	}
