@@ -46,6 +46,7 @@ public class CustomToggleButton : Selectable
 
 	public override void OnPointerDown ( PointerEventData eventData )
 	{
+		if ( !IsInteractable () ) return ;
 		AnimatorStateInfo state = _animator.GetCurrentAnimatorStateInfo ( 0 ) ;
 		if ( state.shortNameHash == TOGGLE_ONPRESSED_STATE ||
 			state.shortNameHash == TOGGLE_OFFPRESSED_STATE ) return ;
