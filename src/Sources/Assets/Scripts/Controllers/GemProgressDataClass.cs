@@ -68,6 +68,7 @@ public class GemProgressDataClass
 				_portalCrafted		= false;
 				_portalOpened		= false;
 				_progressData		= new GemLevelDataClass( _portalLevel );
+				_preyIdList			= new List<int>();
 
 				for(int i=0; i<_gemLevelData.Count;i++)
 				{
@@ -87,6 +88,11 @@ public class GemProgressDataClass
 						}							
 						rowData.first.id = rowData.first.ids[0];
 						rowData.first.count  = 0;
+						rowData.first.SetGemType(jsonRow["first"]["type"].Value);
+						if(jsonRow["first"]["type"].Value == "prey")
+						{
+							_preyIdList.Add(rowData.first.id);
+						}
 					}
 					
 					if(jsonRow.ContainsKey("second"))
@@ -101,8 +107,17 @@ public class GemProgressDataClass
 						}											
 						rowData.second.id = rowData.second.ids[0];
 						rowData.second.count  = 0;
+						rowData.second.SetGemType(jsonRow["second"]["type"].Value);
+						if(jsonRow["second"]["type"].Value == "prey")
+						{
+							_preyIdList.Add(rowData.second.id);
+						}
 					}
 					
+					rowData.result = new GemLevelRowResultDataClass();
+					rowData.result.type = jsonRow["result"]["type"].Value == "gem" ? GemItemType.gem : GemItemType.portal;
+					rowData.result.id = jsonRow["result"]["id"].AsInt;
+
 					_progressData.rows.Add( rowData );
 				}
 			
