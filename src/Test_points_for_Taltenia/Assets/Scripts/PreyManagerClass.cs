@@ -45,8 +45,6 @@ public class PreyManagerClass
 	
 	public static void InitialisePreyPools(PondClass inPond)
 	{
-		if (_preyPools != null)
-			return;
 		
 		JSONNode pondData = GameClass.Obj.PondData;
 		JSONArray preys = pondData["prey"].AsArray;
@@ -66,6 +64,9 @@ public class PreyManagerClass
 			int preyId = prey["id"].AsInt;
 			_preyData [preyId] = prey;
 		}
+
+		if (_preyPools != null)
+			return;
 
 		//Determine all the prey that spawn in the game.
 		int worldLevels = PondClass.WORLD_RADII.Length;
@@ -338,7 +339,7 @@ public class PreyManagerClass
 				}
 				else
 				{
-					if (_vFromFishToPrey.length <= inFish.Genetics.MouthSize)
+					if (inFish != null && _vFromFishToPrey.length <= inFish.Genetics.MouthSize)
 					{
 						PondClass.Obj.ResetFishDestinationIfOnPrey (prey);
 					}
