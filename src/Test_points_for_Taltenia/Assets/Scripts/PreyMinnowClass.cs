@@ -25,6 +25,7 @@ public class PreyMinnowClass : PreyBaseClass
 		base.Initialise (inPond, inType, inData);
 
 		InitialBehavior (5.24646f);
+		_time_to_dart = TurnCooldown;
 	}
 	
 	public override void FrameRender ()
@@ -57,7 +58,7 @@ public class PreyMinnowClass : PreyBaseClass
 
 			PerformTurn(inElapsedSeconds);
 
-			if(_time_count_to_dart > _time_to_dart)
+			if(!_isDarting && _time_count_to_dart > _time_to_dart)
 			{
 				_isDarting = true;
 				_time_count_to_dart = 0;
@@ -79,6 +80,7 @@ public class PreyMinnowClass : PreyBaseClass
 				if( _curDartDistance.length > _attributes.distance_detect)
 				{
 					_isDarting = false;
+					_time_count_to_dart = 0;
 					_time_count_to_turn = TurnCooldown;
 				}
 			}
