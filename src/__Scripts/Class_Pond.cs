@@ -206,7 +206,7 @@ public class PondSessionClass : ModelClass< PondSessionClass >
 		// Should be a rarity, will only happen when players are rapidly crafting things.
 		if (previouslyLoggedAction != null 
 			&& inAction.IndexOf( "CRAFT|" ) == 0 
-			&& previouslyLoggedAction.IndexOf( inAction ) == 0)
+			&& ( previouslyLoggedAction == inAction || previouslyLoggedAction.IndexOf( inAction + "^" ) == 0 ))
 		{
 			string [] prevSplit = previouslyLoggedAction.Split( new char[] { '^' }, 2 );
 			if (prevSplit.Length == 1)
