@@ -186,6 +186,7 @@ public class ScreenNavigator : MonoBehaviour
 		if(isImmediate == true)
 		{
 			CompleteTransition();
+			_screenStack[_screenStack.Count - 1].SetActive(false);
 			
 			_screenStack.RemoveAt(_screenStack.Count - 1);
 			
