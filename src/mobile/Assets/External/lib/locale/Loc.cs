@@ -280,6 +280,10 @@ public static class Loc
         }
 
         if(useEnglish) {
+            if (inArgs != null && inArgs.Length > 0)
+            {
+                return CompleteMessage(inEnglish, inArgs);
+            }
             return inEnglish;
         }
 
