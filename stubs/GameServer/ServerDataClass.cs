@@ -181,11 +181,11 @@ public class ServerDataClass
 	{
 		JsonNode pond = PondData;
 		if (pond == null) return 0;
-		float[] hours = new float[100];
 		JsonArray list = Array(pond["patternIncubationHours"]);
+		float[] hours = new float[list.Count];
 		for (int i = 0; i < hours.Length; i++)
 		{
-			hours[i] = i < list.Count ? Float(list[i]) : 0f;
+			hours[i] = Float(list[i]);
 		}
 		float increment = Float(pond["patternIncubationIncrementHours"]);
 		float max = Float(pond["patternIncubationMaxHours"]);
