@@ -47,7 +47,7 @@ public class TreasureManagerClass
 				dy = playerFishClass.y - ((OrbClass)_treasure).y;
 			}
 			
-			float distSq = 50.0f * 50.0f;
+			float distSq = TREASURE_MAX_OPEN_DISTANCE * TREASURE_MAX_OPEN_DISTANCE;
 			
 			if (dx * dx + dy * dy < distSq)
 			{
