@@ -324,9 +324,7 @@ public class ListItemPearlsClass : ListItemBaseClass
         //400 Pearls (add discount example)
         //(350 pearls + 50 trial pearls)
         string[] descriptionSeparated = _productDescription.Split(new char[] { '(' });
-        if (descriptionSeparated.Length > 1)
-            descriptionSeparated[1] = "(" + descriptionSeparated[1];
-        SetShortDescription(descriptionSeparated.Length > 1 ? descriptionSeparated[1] : string.Empty, descriptionSeparated[0]);
+        SetShortDescription(descriptionSeparated.Length > 1 ? "(" + descriptionSeparated[1] : string.Empty, descriptionSeparated[0]);
     }
 
     public void SetLongPriceAndDescription(string inString, string inDescriptionString)
@@ -339,9 +337,7 @@ public class ListItemPearlsClass : ListItemBaseClass
         //400 Pearls (add discount example)
         //(350 pearls + 50 trial pearls)
         string[] descriptionSeparated = _productDescription.Split(new char[] { '(' });
-        if (descriptionSeparated.Length > 1)
-            descriptionSeparated[1] = "(" + descriptionSeparated[1];
-        SetLongDescription(descriptionSeparated.Length > 1 ? descriptionSeparated[1] : string.Empty, descriptionSeparated[0]);
+        SetLongDescription(descriptionSeparated.Length > 1 ? "(" + descriptionSeparated[1] : string.Empty, descriptionSeparated[0]);
     }
 
     public void SetShortDescription(string inStringDescription, string inStringTitle)
