@@ -6,7 +6,7 @@ public class StartBootTests
 {
 	public StartBootTests(GameFixture inFixture) { }
 
-	// A1: the boot scene's ScreenLoadingClass starts the chain; the pond starts with the new player's koi and the loading scene is cleared.
+	// the boot scene's ScreenLoadingClass starts the chain; the pond starts with the new player's koi and the loading scene is cleared.
 	[Fact]
 	public void BootReachesThePondWithTheNewPlayersKoi()
 	{

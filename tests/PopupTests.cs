@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// D. Popups: each popup opened where the running game opens it, and each of its buttons to its result.
+// Popups: each popup opened where the running game opens it, and each of its buttons to its result.
 [Collection("Game")]
 public class PopupTests
 {
@@ -23,7 +23,7 @@ public class PopupTests
 	static PlayerClass Player { get { return GameFixture.Server.GetPlayer(GameFixture.DeviceId); } }
 	static ScreenNavigator Nav { get { return GameController.Obj.screenNavigator; } }
 
-	// D1: the first start of a new day brings the server's login string; the daily reward popup shows today's reward, Claim opens the claimed reward and Continue closes it.
+	// the first start of a new day brings the server's login string; the daily reward popup shows today's reward, Claim opens the claimed reward and Continue closes it.
 	[Fact]
 	public void PopupDailyRewardShownAtStartAndClaimed()
 	{
@@ -45,7 +45,7 @@ public class PopupTests
 		Assert.False(PondClass.Paused);
 	}
 
-	// D1: the reward of the day in the streak (a koi prize shown as the koi), and tomorrow's reward marked special when it is the weekly one and mystery when it is the monthly one.
+	// the reward of the day in the streak (a koi prize shown as the koi), and tomorrow's reward marked special when it is the weekly one and mystery when it is the monthly one.
 	[Theory]
 	[InlineData(5, "1 Agility Boost\n1 Speed Boost", true, "Special")]
 	[InlineData(6, "Missing Koi", false, null)]
@@ -71,7 +71,7 @@ public class PopupTests
 		Assert.True(GameFixture.RunUntil(() => !claim.gameObject.activeSelf, 10), Log());
 	}
 
-	// D2: the final symbol activated in the level unlock popup (CRAFT of its row); after the ascension the rewards popup gives the ascension's dragon points and pearls,
+	// the final symbol activated in the level unlock popup (CRAFT of its row); after the ascension the rewards popup gives the ascension's dragon points and pearls,
 	// the dragon points unlock the first collector's pattern, and its popup leads to the collector's koi shop.
 	[Fact]
 	public void PopupLevelUnlockAscensionRewardsAndCollectorsPattern()
@@ -105,7 +105,7 @@ public class PopupTests
 		BackToThePond(stays);
 	}
 
-	// D2: a koi accepted from the inbox completes its pattern's common colours: the server's CLAIM_FISH reply opens the rewards popup,
+	// a koi accepted from the inbox completes its pattern's common colours: the server's CLAIM_FISH reply opens the rewards popup,
 	// and the collection's reward (pearls and dragon points) is given on the client and the server.
 	[Fact]
 	public void PopupRewardsForACompletedCollection()
@@ -142,7 +142,7 @@ public class PopupTests
 		BackToThePond(Player.GetFish(fid));
 	}
 
-	// D3: a new egg from mating; Add to egg list keeps it, Hatch now buys its hatching (BUY|HCH) and the koi hatches, Release (confirmed) sends NUKE_EGG.
+	// a new egg from mating; Add to egg list keeps it, Hatch now buys its hatching (BUY|HCH) and the koi hatches, Release (confirmed) sends NUKE_EGG.
 	[Theory]
 	[InlineData("_addToEggListButton")]
 	[InlineData("_hatchNowButton")]
@@ -183,7 +183,7 @@ public class PopupTests
 		}
 	}
 
-	// D4: signed in with Google Play Games from the account login that Settings' Restore opens, the games kept under that account are listed (not one played
+	// signed in with Google Play Games from the account login that Settings' Restore opens, the games kept under that account are listed (not one played
 	// in the last 300 s); restoring one (confirmed) makes it this device's game on the server, and the game's refresh loads it.
 	[Fact]
 	public void PopupRestoreGameFromASocialAccount()
@@ -221,7 +221,7 @@ public class PopupTests
 		Assert.True(GameFixture.RunUntil(() => !restore.gameObject.activeSelf, 10), Log());
 	}
 
-	// D4: the restore list keeps only the games last played more than 300 s ago (uid^dragon points^pearls^seconds since played, '~' between games).
+	// the restore list keeps only the games last played more than 300 s ago (uid^dragon points^pearls^seconds since played, '~' between games).
 	[Theory]
 	[InlineData("n1^0^10^301", true)]
 	[InlineData("n1^0^10^300", false)]
@@ -233,7 +233,7 @@ public class PopupTests
 		Assert.Equal(inListed, PopupRestoreGameClass.HasData());
 	}
 
-	// D5: after the ascension cutscene the share popup opens; Share hands the new dragon's picture and text to the device's share sheet and the popup stays.
+	// after the ascension cutscene the share popup opens; Share hands the new dragon's picture and text to the device's share sheet and the popup stays.
 	[Fact]
 	public void PopupShareTheDragonAfterAscension()
 	{

@@ -27,7 +27,7 @@ public class StartTests
 	static GameDataClass Data { get { return GameClass.Obj.GameData; } }
 	static PlayerClass Player { get { return GameFixture.Server.GetPlayer(GameFixture.DeviceId); } }
 
-	// A2: the ping gets no answer: the retry alert, and Retry pings again.
+	// the ping gets no answer: the retry alert, and Retry pings again.
 	[Fact]
 	public void StartServerThatDoesNotAnswerShowsTheRetryAlertAndRetries()
 	{
@@ -57,7 +57,7 @@ public class StartTests
 		}
 	}
 
-	// A2: a minClientVersion above 1.10.9 (compared number by number) shows the endless update alert with the store link.
+	// a minClientVersion above 1.10.9 (compared number by number) shows the endless update alert with the store link.
 	[Fact]
 	public void StartOutdatedClientShowsTheUpdateAlert()
 	{
@@ -87,7 +87,7 @@ public class StartTests
 		}
 	}
 
-	// A3: the device id is the Android id (no fallback, no platform error at start), the player is "n" + it, and a request carries var1/var2/var3.
+	// the device id is the Android id (no fallback, no platform error at start), the player is "n" + it, and a request carries var1/var2/var3.
 	[Fact]
 	public void StartRequestsCarryTheDeviceIdPlatformAndHash()
 	{
@@ -120,7 +120,7 @@ public class StartTests
 		Assert.Equal(GameClass.Obj.ServerPhp.Hash, form["var3"]);
 	}
 
-	// A4: a refresh asks GetGameStartData again and loads the server's state into GameDataClass.
+	// a refresh asks GetGameStartData again and loads the server's state into GameDataClass.
 	[Fact]
 	public void StartRefreshRestoresTheGameStateFromTheServer()
 	{
@@ -139,7 +139,7 @@ public class StartTests
 		Assert.Same(Data.CurrentPondFish, PondClass.Obj.Fish.Genetics);
 	}
 
-	// A5: the tick sends the closed sessions with their actions; the server applies them and its acknowledgement clears them.
+	// the tick sends the closed sessions with their actions; the server applies them and its acknowledgement clears them.
 	[Fact]
 	public void StartTickSavesTheSessionsAndTheAcknowledgementClearsThem()
 	{
@@ -161,7 +161,7 @@ public class StartTests
 		}
 	}
 
-	// A5/A6: a tick reply without result=, or with another seq, is reported to the server, shows the error alert, and OK refreshes the game.
+	// a tick reply without result=, or with another seq, is reported to the server, shows the error alert, and OK refreshes the game.
 	[Theory]
 	[InlineData("<html>Service Unavailable</html>", "result= is missing")]
 	[InlineData("result=ok&seq={wrongSeq}&sessions=", "ResponseSequence")]
@@ -180,7 +180,7 @@ public class StartTests
 		Assert.Equal(Player.Fish.Count, Data.FishList.Count);
 	}
 
-	// A7: a French device gets the offline strings at once, then Carpe_fr.xml from the server through WWWCacheLoader.
+	// a French device gets the offline strings at once, then Carpe_fr.xml from the server through WWWCacheLoader.
 	[Fact]
 	public void StartFrenchDeviceLoadsItsTranslationsFromTheServer()
 	{
@@ -211,7 +211,7 @@ public class StartTests
 		Assert.Equal("Quit Game?", Loc.T("Quit Game?", "IDS_QUIT_GAME_TITLE"));
 	}
 
-	// A8: going to the background turns the sound off and flushes the sessions to the server at once; coming back turns it on again.
+	// going to the background turns the sound off and flushes the sessions to the server at once; coming back turns it on again.
 	[Fact]
 	public void StartPauseFlushesTheSessionsToTheServer()
 	{
@@ -233,7 +233,7 @@ public class StartTests
 		Assert.Equal(GameClass.Obj.FlagSound, AudioClass.SoundOn);
 	}
 
-	// A9: a rewarded video that plays through shows the thank-you popup, earns the pearls and the server credits them from the session's claim.
+	// a rewarded video that plays through shows the thank-you popup, earns the pearls and the server credits them from the session's claim.
 	[Fact]
 	public void StartRewardedVideoEarnsPearlsTheServerCredits()
 	{
@@ -257,7 +257,7 @@ public class StartTests
 		}
 	}
 
-	// A10: a new egg schedules the ready notification at its hatch time (the last egg's, "all ready"); releasing it cancels it.
+	// a new egg schedules the ready notification at its hatch time (the last egg's, "all ready"); releasing it cancels it.
 	[Fact]
 	public void StartNewEggSchedulesItsReadyNotification()
 	{
@@ -285,7 +285,7 @@ public class StartTests
 		if (Data.EggList.Count == 0) Assert.Empty(EtceteraAndroid.ScheduledNotifications);
 	}
 
-	// A5: the tick reply's flags, achievements, BOUGHT_FISH and CLAIM_FISH reach their handlers (the stand-in's own reply, with the field added; the stand-in's state is kept in step).
+	// the tick reply's flags, achievements, BOUGHT_FISH and CLAIM_FISH reach their handlers (the stand-in's own reply, with the field added; the stand-in's state is kept in step).
 	[Fact]
 	public void StartTickReplyFlagsMarkNewSupportMessages()
 	{
